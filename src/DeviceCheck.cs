@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class DeviceCheck
+{
+	public static bool supportflag = true;
+
+	public static bool isSupport()
+	{
+		return supportflag;
+	}
+}

@@ -1,0 +1,7 @@
+namespace JalvoDex.JsonSchema.Request
+{
+	public class ProfileGreetingCommentRegister
+	{
+		public string comment;
+	}
+}

@@ -1,0 +1,7 @@
+namespace JalvoDex.JsonSchema.Request
+{
+	public class PushNotificationRegister
+	{
+		public string device_token;
+	}
+}

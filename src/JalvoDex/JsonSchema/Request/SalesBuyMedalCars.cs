@@ -1,0 +1,7 @@
+namespace JalvoDex.JsonSchema.Request
+{
+	public class SalesBuyMedalCars
+	{
+		public int[] car_ids;
+	}
+}

@@ -1,0 +1,7 @@
+namespace JalvoDex.JsonSchema.Request
+{
+	public class SalesSaleMedalCars
+	{
+		public int[] car_have_ids;
+	}
+}

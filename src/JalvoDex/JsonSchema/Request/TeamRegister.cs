@@ -1,0 +1,8 @@
+namespace JalvoDex.JsonSchema.Request
+{
+	public class TeamRegister
+	{
+		public string text;
+		public int[] theme_ids;
+	}
+}

@@ -1,0 +1,7 @@
+namespace JalvoDex.JsonSchema.Request
+{
+	public class TeamStringVerify
+	{
+		public string temp_message_id;
+	}
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace JalvoDex.JsonSchema.Request
+{
+	[Serializable]
+	public class TopGetApiUrl
+	{
+		public AndroidInfo android_infos;
+		public iOSDeviceInfo ios_device_infos;
+	}
+}

@@ -1,0 +1,7 @@
+namespace JalvoDex.JsonSchema.Request
+{
+	public class TransferGetInfo
+	{
+		public bool is_new;
+	}
+}

@@ -1,0 +1,8 @@
+namespace JalvoDex.JsonSchema.Request
+{
+	public class TransferVerify
+	{
+		public string player_id;
+		public string kantan_number;
+	}
+}

@@ -1,0 +1,7 @@
+namespace JalvoDex.JsonSchema.Request
+{
+	public class TransferWaitGetInfo
+	{
+		public string request_id;
+	}
+}

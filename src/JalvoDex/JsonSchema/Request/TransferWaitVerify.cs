@@ -1,0 +1,8 @@
+namespace JalvoDex.JsonSchema.Request
+{
+	public class TransferWaitVerify
+	{
+		public string player_id;
+		public string request_id;
+	}
+}

@@ -1,0 +1,7 @@
+namespace JalvoDex.JsonSchema.Request
+{
+	public class UserItemsSnsContribution
+	{
+        public int type;
+	}
+}

@@ -1,0 +1,10 @@
+using System;
+
+namespace JalvoDex.JsonSchema.Request
+{
+	[Serializable]
+	public class UserPartsGetSlotParts
+	{
+		public int parts_slot_type;
+	}
+}

@@ -1,0 +1,10 @@
+using System;
+
+namespace JalvoDex.JsonSchema.Request
+{
+	[Serializable]
+	public class UserPresentsGetPresentsInfo
+	{
+		public int category;
+	}
+}

@@ -1,0 +1,7 @@
+namespace JalvoDex.JsonSchema.Request
+{
+	public class UsersInputInvitationCode
+	{
+		public string invitation_code;
+	}
+}

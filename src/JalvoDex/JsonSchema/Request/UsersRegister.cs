@@ -1,0 +1,8 @@
+namespace JalvoDex.JsonSchema.Request
+{
+	public class UsersRegister
+	{
+		public string name;
+		public int language;
+	}
+}

@@ -1,0 +1,9 @@
+namespace JalvoDex.JsonSchema.Request
+{
+	public class UsersVerify
+	{
+		public string verify_id;
+		public string country;
+		public string bank_id;
+	}
+}

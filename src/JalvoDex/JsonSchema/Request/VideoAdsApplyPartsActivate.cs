@@ -1,0 +1,9 @@
+using System;
+
+namespace JalvoDex.JsonSchema.Request
+{
+	[Serializable]
+	public class VideoAdsApplyPartsActivate
+	{
+	}
+}

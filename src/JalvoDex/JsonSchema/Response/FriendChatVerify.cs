@@ -1,0 +1,8 @@
+namespace JalvoDex.JsonSchema.Response
+{
+	public class FriendChatVerify
+	{
+		public int status;
+		public string comment;
+	}
+}

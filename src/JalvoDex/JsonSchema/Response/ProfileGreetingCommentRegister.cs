@@ -1,0 +1,7 @@
+namespace JalvoDex.JsonSchema.Response
+{
+	public class ProfileGreetingCommentRegister
+	{
+		public string temp_message_id;
+	}
+}

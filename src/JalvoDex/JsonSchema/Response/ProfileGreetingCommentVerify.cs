@@ -1,0 +1,8 @@
+namespace JalvoDex.JsonSchema.Response
+{
+	public class ProfileGreetingCommentVerify
+	{
+		public int status;
+		public string comment;
+	}
+}

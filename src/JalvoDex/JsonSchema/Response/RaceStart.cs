@@ -1,0 +1,11 @@
+using System;
+
+namespace JalvoDex.JsonSchema.Response
+{
+	[Serializable]
+	public class RaceStart
+	{
+		public int status;
+		public int gasoline;
+	}
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace JalvoDex.JsonSchema.Response
+{
+	[Serializable]
+	public class SalesSaleCar
+	{
+		public int coin;
+		public Car[] cars;
+	}
+}

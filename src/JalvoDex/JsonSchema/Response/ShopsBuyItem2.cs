@@ -1,0 +1,6 @@
+namespace JalvoDex.JsonSchema.Response
+{
+	public class ShopsBuyItem2
+	{
+	}
+}

@@ -1,0 +1,7 @@
+namespace JalvoDex.JsonSchema.Response
+{
+	public class TeamVerify
+	{
+		public int status;
+	}
+}

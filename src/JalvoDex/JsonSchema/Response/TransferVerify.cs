@@ -1,0 +1,7 @@
+namespace JalvoDex.JsonSchema.Response
+{
+	public class TransferVerify
+	{
+		public string request_id;
+	}
+}

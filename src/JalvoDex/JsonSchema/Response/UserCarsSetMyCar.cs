@@ -1,0 +1,10 @@
+using System;
+
+namespace JalvoDex.JsonSchema.Response
+{
+	[Serializable]
+	public class UserCarsSetMyCar
+	{
+		public Car mycar;
+	}
+}

@@ -1,0 +1,7 @@
+namespace JalvoDex.JsonSchema.Response
+{
+	public class UserCarsSwapCars
+	{
+		public Car[] car_box_cars;
+	}
+}

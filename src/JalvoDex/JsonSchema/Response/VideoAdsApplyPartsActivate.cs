@@ -1,0 +1,10 @@
+using System;
+
+namespace JalvoDex.JsonSchema.Response
+{
+	[Serializable]
+	public class VideoAdsApplyPartsActivate
+	{
+		public int status;
+	}
+}

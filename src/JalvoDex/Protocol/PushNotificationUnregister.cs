@@ -1,0 +1,15 @@
+using JalvoDex;
+using LitJson;
+
+namespace JalvoDex.Protocol
+{
+    public class PushNotificationUnregister
+    {
+        public class Request
+        {
+        }
+        public class Response
+        {
+        }
+    }
+}

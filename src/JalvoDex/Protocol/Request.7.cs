@@ -1,0 +1,10 @@
+namespace JalvoDex.Protocol {
+	public class ServerCheck {
+
+		public class Request {
+		}
+
+		public class Response{
+		}
+	}
+}

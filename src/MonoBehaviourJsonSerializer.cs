@@ -1,0 +1,116 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+public static class MonoBehaviourJsonSerializer
+{
+	public class JsonPack
+	{
+		public class Pair
+		{
+			public string key;
+
+			public string value;
+
+			public Pair()
+			{
+			}
+
+			public Pair(string key, string value)
+			{
+				this.key = key;
+				this.value = value;
+			}
+		}
+
+		public string objectName;
+
+		public List<Pair> scriptJsonDic = new List<Pair>();
+
+		public JsonPack()
+		{
+		}
+
+		public JsonPack(string objectName, List<Pair> scriptDic)
+		{
+			this.objectName = objectName;
+			scriptJsonDic = scriptDic;
+		}
+	}
+
+	public static string Serialize(GameObject rootObject, bool isDeleteComponent = false)
+	{
+		JsonPack[] value = SerializeJsonPack(rootObject, isDeleteComponent);
+		return JsonHelper.Serialize(value);
+	}
+
+	private static JsonPack[] SerializeJsonPack(GameObject rootObject, bool isDeleteComponent)
+	{
+		List<JsonPack> list = new List<JsonPack>();
+		list.Add(new JsonPack(rootObject.name, SerializeGameObjectScript(rootObject, isDeleteComponent)));
+		for (int i = 0; i < rootObject.transform.childCount; i++)
+		{
+			Transform child = rootObject.transform.GetChild(i);
+			list.AddRange(SerializeJsonPack(child.gameObject, isDeleteComponent));
+		}
+		return list.ToArray();
+	}
+
+	private static List<JsonPack.Pair> SerializeGameObjectScript(GameObject obj, bool isDeleteComponent)
+	{
+		List<JsonPack.Pair> list = new List<JsonPack.Pair>();
+		MonoBehaviour[] components = obj.GetComponents<MonoBehaviour>();
+		MonoBehaviour monoBehaviour = null;
+		try
+		{
+			MonoBehaviour[] array = components;
+			foreach (MonoBehaviour monoBehaviour2 in array)
+			{
+				monoBehaviour = monoBehaviour2;
+				IMonoBehaviorJsonSerializable monoBehaviorJsonSerializable = (IMonoBehaviorJsonSerializable)(object)monoBehaviour2;
+				list.Add(new JsonPack.Pair(monoBehaviour2.GetType().FullName, monoBehaviorJsonSerializable.Serialize()));
+			}
+			if (isDeleteComponent)
+			{
+				MonoBehaviour[] array2 = components;
+				foreach (MonoBehaviour monoBehaviour3 in array2)
+				{
+					UnityEngine.Object.DestroyImmediate(monoBehaviour3, true);
+				}
+			}
+		}
+		catch (Exception)
+		{
+			throw new Exception("Found IJsonSerializable not implement MonoBehavior! ScriptName:" + monoBehaviour.GetType().FullName);
+		}
+		return list;
+	}
+
+	public static void Deserialize(GameObject rootObject, string json)
+	{
+		JsonPack[] jsonPackArray = JsonHelper.Deserialize<JsonPack[]>(json);
+		Deserialize(rootObject, jsonPackArray);
+	}
+
+	private static void Deserialize(GameObject rootObject, JsonPack[] jsonPackArray)
+	{
+		JsonPack[] array = jsonPackArray;
+		foreach (JsonPack jsonPack in array)
+		{
+			if (rootObject.name == jsonPack.objectName)
+			{
+				foreach (JsonPack.Pair item in jsonPack.scriptJsonDic)
+				{
+					IMonoBehaviorJsonSerializable monoBehaviorJsonSerializable = (IMonoBehaviorJsonSerializable)(object)rootObject.AddComponent(Type.GetType(item.key));
+					monoBehaviorJsonSerializable.Deserialize(item.value);
+				}
+				break;
+			}
+		}
+		for (int j = 0; j < rootObject.transform.childCount; j++)
+		{
+			Transform child = rootObject.transform.GetChild(j);
+			Deserialize(child.gameObject, jsonPackArray);
+		}
+	}
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class ShaderHolder : MonoBehaviour
+{
+	public static void HyokaOpen()
+	{
+	}
+	public static void HyokaClose()
+	{
+	}
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class TexBlendPointer : MonoBehaviour {
+	
+	// テクチャをブレンドするオブジェクト
+	public GameObject texBlendObject;
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class UIAwakeInactiveScript : MonoBehaviour
+{
+    void Awake()
+    {
+        gameObject.SetActive(false);
+        Destroy(this);
+    }
+}

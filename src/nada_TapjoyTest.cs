@@ -1,0 +1,5 @@
+using UnityEngine;
+
+public class nada_TapjoyTest : MonoBehaviour 
+{
+}
