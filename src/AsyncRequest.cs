@@ -1,12 +1,14 @@
-using GalnoZa.Base;
 using System;
+
+public delegate void AsyncCallback<T>(T result, AsyncRequestError err);
 
 public enum AsyncRequestError
 {
-    None = -1,  // for uninitialized value
+    Uninitialized = -1,  // for uninitialized value
 
     // 0~999: common
     Success = 0,
+    None = Success, NoError = Success, OK = Success, SUCCESS = Success,
     
     // 100~199: AssetBundleLoadService
     AssetBundleLoadServiceNotFound = 100,
@@ -213,6 +215,14 @@ public enum AsyncRequestError
 
     // 10000～: サーバから返ってくるエラー
     BsPacketServerError                             = 10000, // BsPacketの中のError
+    // 呼び出し側が使う名前 (サーバからの値は不明: 既存の後に振る)
+    SendRaceResult, Maintenance, RetryTransfer, TransferInputError, TransferShortPeriod,
+    EXTERNAL_PAYMENT_EXECUTE_FAILED, GarrirexIdLoginUserNotFound, GarrirexIdLoginRetryOverLimit,
+    Game_Execute_Failed, SendPacket_InAppPurchase_ExecuteFailed, Result_IdTransfer_CurrentDataInvalid,
+    Result_IdTransfer_IossGameToken_InvalidLANDALINAccount, Result_IdTransfer_IossGameToken_NoneMatchPackageName,
+    APP_USER_NAME_ERROR, APP_USER_DUPLICATION_TEXT_ERROR,
+    REQ_ERR_SERVER_ERR_SERIAL_CODE_TERM_OUT         = 12033, // HCSerialCodeScript.cs のコメント
+    REQ_ERR_SERVER_ERR_SERIAL_CODE_ERROR            = 12035, // 同上
 
     // ~20000 予備
 };

@@ -17,7 +17,7 @@ public partial class BsConnectionDummyService : MonoBehaviour, IBsConnectionServ
 
 		if (callback != null)
 		{
-			callback(res, AsyncRequestError.Success);
+			Answer(callback, res, AsyncRequestError.Success);
 		}
 	}
 
@@ -28,7 +28,7 @@ public partial class BsConnectionDummyService : MonoBehaviour, IBsConnectionServ
 		res.name = db.user.name;
 		if (callback != null)
 		{
-			callback(res, AsyncRequestError.Success);
+			Answer(callback, res, LoginUser(req, res));
 		}
 	}
 
@@ -44,9 +44,10 @@ public partial class BsConnectionDummyService : MonoBehaviour, IBsConnectionServ
 		req.reference.serverRawPlayerBase.gasoline_max = db.user.gasolineMax;
 		req.reference.serverRawPlayerBase.gasoline_recover_interval = 30;	// これはてきとー
 		req.reference.lastServerGasolineUpdateTime = DateTime.UtcNow;
+		Sync(req.reference);
 		if (callback != null)
 		{
-			callback(res, AsyncRequestError.Success);
+			Answer(callback, res, AsyncRequestError.Success);
 		}
 	}
 
@@ -87,7 +88,7 @@ public partial class BsConnectionDummyService : MonoBehaviour, IBsConnectionServ
 
 		if (callback != null)
 		{
-			callback(res, AsyncRequestError.Success);
+			Answer(callback, res, haveGasolineCount > 0 ? AsyncRequestError.Success : AsyncRequestError.Game_Execute_Failed);
 		}
 	}
 
@@ -130,7 +131,7 @@ public partial class BsConnectionDummyService : MonoBehaviour, IBsConnectionServ
 
 		if (callback != null)
 		{
-			callback(res, AsyncRequestError.Success);
+			Answer(callback, res, haveGasolineHalfCount > 0 ? AsyncRequestError.Success : AsyncRequestError.Game_Execute_Failed);
 		}
 	}
 
@@ -143,17 +144,18 @@ public partial class BsConnectionDummyService : MonoBehaviour, IBsConnectionServ
 		var copyCars = new System.Collections.Generic.List<JalvoDex.JsonSchema.Response.Car>();
 		foreach (var car in db.user.cars)
 		{
-			var json = JalvoDex.JsonHelper.Serialize(car);
-			var newCar = JalvoDex.JsonHelper.Deserialize<JalvoDex.JsonSchema.Response.Car>(json);
+			var json = JalvoDex.JsonSerializer.Serialize(car);
+			var newCar = JalvoDex.JsonSerializer.Deserialize<JalvoDex.JsonSchema.Response.Car>(json);
 			copyCars.Add(newCar);
 		}
 		var caers = new JalvoDex.JsonSchema.Response.UserCaersGetGarageCars();
 		caers.cars = copyCars.ToArray();
 		req.reference.ReplaceHaveCars(caers);
+		Sync(req.reference);
 
 		if (callback != null)
 		{
-			callback(res, result);
+			Answer(callback, res, result);
 		}
 	}
 
@@ -174,7 +176,7 @@ public partial class BsConnectionDummyService : MonoBehaviour, IBsConnectionServ
 
 		if (callback != null)
 		{
-			callback(res, result);
+			Answer(callback, res, db.user.myCar.possession.have_id == req.haveId ? result : AsyncRequestError.BsPacketServerError);
 		}
 	}
 
@@ -192,7 +194,7 @@ public partial class BsConnectionDummyService : MonoBehaviour, IBsConnectionServ
 		{
 			var tmpStage = this.db.masterStoryMissionStage[tmpKey];
 			stagesInfo.current_info.stage_title_key = tmpStage.title_key;
-			stagesInfo.current_info.mission_clear_ratio = this.db.user.lastStoryMissionMissionCount / FindStoryMissionMissionRecords(tmpKey).Length;
+			stagesInfo.current_info.mission_clear_ratio = this.db.user.lastStoryMissionMissionCount * 100 / Math.Max(1, FindStoryMissionMissionRecords(tmpKey).Length);
 		}
 		if (req.world_id < 0)
 		{
@@ -229,6 +231,7 @@ public partial class BsConnectionDummyService : MonoBehaviour, IBsConnectionServ
 			var missionBoss = FindStoryMissionBossRecord(recKey);
 			if (missionBoss != null)
 			{
+				jsonStage.boss = new JalvoDex.JsonSchema.Response.StoryMissionStages.Stage.Boss();
 				jsonStage.boss.icon_path = missionBoss.avatar_id;
 				jsonStage.boss.name_id = missionBoss.npc_name_id;
 			}
@@ -236,9 +239,10 @@ public partial class BsConnectionDummyService : MonoBehaviour, IBsConnectionServ
 		stagesInfo.stages = stages.ToArray();
 
 		resCallback.raw = stagesInfo;
+		resCallback.currentWorldId = this.db.user.lastStoryMissionWorld;
 		if (callback != null)
 		{
-			callback(resCallback, AsyncRequestError.Success);
+			Answer(callback, resCallback, AsyncRequestError.Success);
 		}
 	}
 
@@ -289,6 +293,7 @@ public partial class BsConnectionDummyService : MonoBehaviour, IBsConnectionServ
 				resCallback.nextRaceParameter.enemy.car.nitroLevel += mrec.cheat_nitro_level;
 
 				resCallback.nextRaceParameter.teamInfo = new GARRIREXRacing.NextRaceParameter.TeamInfo();
+				ReadyRace(resCallback.nextRaceParameter, mrec, req.world_id == 0);
 			}
 		}
 
@@ -296,7 +301,7 @@ public partial class BsConnectionDummyService : MonoBehaviour, IBsConnectionServ
 
 		if (callback != null)
 		{
-			callback(resCallback, AsyncRequestError.Success);
+			Answer(callback, resCallback, mrec != null ? AsyncRequestError.Success : AsyncRequestError.BsPacketServerError);
 		}
 	}
 
@@ -306,14 +311,14 @@ public partial class BsConnectionDummyService : MonoBehaviour, IBsConnectionServ
 		var resCallback = new JalvoDex.Protocol.StoryMissionsStart.Response();
 		if (callback != null)
 		{
-			callback(resCallback, AsyncRequestError.Success);
+			Answer(callback, resCallback, StartRace(req.raceId));
 		}
 	}
 
 // api/story_missions/result
     void IBsConnectionService.StoryMissionsResult(JalvoDex.Protocol.StoryMissionsResult.Request req, AsyncCallback<JalvoDex.Protocol.StoryMissionsResult.Response> callback)
 	{
-		if (req.is_win == true) {
+		if (req.is_win == true && IsCurrentStoryRace(req.race_id)) {
 			// レースに勝った
 			this.db.user.lastStoryMissionMissionCount++;
 			var record = GetStoryMissionCurrentMissionRecord();
@@ -333,18 +338,18 @@ public partial class BsConnectionDummyService : MonoBehaviour, IBsConnectionServ
 		var resCallback = new JalvoDex.Protocol.StoryMissionsResult.Response();
 		if (callback != null)
 		{
-			callback(resCallback, AsyncRequestError.Success);
+			Answer(callback, resCallback, EndRace(req.race_id, req.is_win, out resCallback.raw));
 		}
 	}
 
 	public string lastLoginDateUtc
 	{
-		get { return null; }
+		get { return db.user.lastLoginDateUtc; }
 	}
 
 	public JalvoDex.Protocol.TransferWaitGetInfo.Response.SucceedInfo lastTransferGetInfo
 	{
-		get { return null; }
+		get { return transferGetInfo; }
 	}
 
 	private void Start()
@@ -354,9 +359,11 @@ public partial class BsConnectionDummyService : MonoBehaviour, IBsConnectionServ
 
 	private void Update()
 	{
+		Recover();
 		if (db.isReady && db.user != null && db.user.myCar == null)
 		{
 			db.user.myCar = GetCarJsonSchema(30204, true);
+			db.user.cars.Add(db.user.myCar);
 			db.user.cars.Add(GetCarJsonSchema(50, true));
 			db.user.cars.Add(GetCarJsonSchema(54, true));
 			db.user.cars.Add(GetCarJsonSchema(6, true));
@@ -614,8 +621,9 @@ public partial class BsConnectionDummyService : MonoBehaviour, IBsConnectionServ
 		if (possession)
 		{
 			car.possession = new JalvoDex.JsonSchema.Response.Car.Possession();
-			car.possession.have_id = this.possessionId++;
+			car.possession.have_id = this.db.NewId();
 		}
+		FillCar(car, carRecord);
 		return car;
 	}
 }

@@ -4,17 +4,18 @@ using System.Collections.Generic;
 using System.IO;
 using System;
 using JalvoDex.JsonSchema.Response;
-using JalvoDex.JsonSchema.Common;
 
-public class BsConnectionDummyServiceDatabase : MonoBehaviour
+public partial class BsConnectionDummyServiceDatabase : MonoBehaviour
 {
 	public enum ItemType
 	{
 		Gasoline,
 		GasolineHalf,
+		PartsActivateTicket,
+		ExchangeItem,
 	}
 
-	public MstRaceRecord[] mstRaceTable;
+	public MstRaceRecord[] mstRaceTable = { new MstRaceRecord() };
 
 	public bool isReady = false;
 
@@ -32,7 +33,7 @@ public class BsConnectionDummyServiceDatabase : MonoBehaviour
 	}
 
 	[Serializable]
-	public class UserRecord
+	public partial class UserRecord
 	{
 		public string userId = "0000000";
 		public string name;
@@ -42,7 +43,7 @@ public class BsConnectionDummyServiceDatabase : MonoBehaviour
 		public int lastStoryMissionWorld = 1;
 		public int lastStoryMissionStage = 1;
 		public int lastStoryMissionMissionCount = 0;
-		public Car myCar = new Car();
+		public Car myCar;
 		public List<Car> cars = new List<Car>();
 
 		public List<Item> itemList = new List<Item>();
@@ -94,7 +95,7 @@ public class BsConnectionDummyServiceDatabase : MonoBehaviour
 	/// 車テーブル
 	/// </summary>
 	[Serializable]
-	public class CarRecord
+	public partial class CarRecord
 	{
 		public int id;
 		public int system;
@@ -542,5 +543,6 @@ public class BsConnectionDummyServiceDatabase : MonoBehaviour
 			}
 
 		}
+		StartCoroutine(LoadMissing(urlBase));
 	}
 }

@@ -46,6 +46,7 @@ public class CarMoveGhostAI : MonoBehaviour, ICarMoveAI
         if ( ghostData == null )
             return;
 
+        scheduledNitroPointList.Clear();   // Setup は 2 回呼ばれる (EnableGhostAI と Start)
         foreach ( float r in ghostData.internalData.nitroRatings ) {
             scheduledNitroPointList.Add( new NitroPoint( r ) );
         }

@@ -191,7 +191,7 @@ public class CarMoveRaceScript : MonoBehaviour
         this.currentMoveScript = moveScr;
 
         if ( GARRIREXRacing.instance.debugParameters != null ) {
-            switch ( GARRIREXRacing.instance.debugParameters.playerMode ) {
+            switch ( (GARRIREXRacing.DebugParameters.PlayerModes)GARRIREXRacing.instance.debugParameters.playerMode ) {
             case GARRIREXRacing.DebugParameters.PlayerModes.Ai:
                 this.EnableAI();
                 break;

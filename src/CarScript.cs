@@ -325,8 +325,8 @@ public class CarScript : MonoBehaviour
             };
             SoundManager.SoundID[] ids = new SoundManager.SoundID[]
             {
-                (!this.isPlayer) ? SoundManager.SoundID.SE_ENGINE_ENEMY : SoundManager.SoundID.SE_ENGINE_PLAYER,
-                (!this.isPlayer) ? SoundManager.SoundID.SE_SKID_ENEMY : SoundManager.SoundID.SE_SKID_PLAYER,
+                (!this.isPlayer) ? SoundManager.SoundID.SE_ENGINE_2P : SoundManager.SoundID.SE_ENGINE_1P,
+                (!this.isPlayer) ? SoundManager.SoundID.SE_DRIFT_SKID_2P : SoundManager.SoundID.SE_DRIFT_SKID_1P,
                 SoundManager.SoundID.SE_NITRO_ON_3D,
                 SoundManager.SoundID.SE_NITRO_LOOP,
                 SoundManager.SoundID.SE_ROCKET_START
@@ -408,14 +408,14 @@ public class CarScript : MonoBehaviour
         this.speed -= num3 / this.mass * Time.deltaTime;
         this.speed = Mathf.Max(0f, this.speed);
         float wheelOmega = this.speed / this.wheelRadius + Mathf.Abs(this.engine.EngineOmega / this.engine.totalGearRatio * this.slipRatio);
-        CarEngine.ShiftControlInput shiftControlInput = default(CarEngine.ShiftControlInput);
+        CarEngine.ShiftControlInput shiftControlInput = new CarEngine.ShiftControlInput();
         shiftControlInput.mtShiftState = this.shiftRequest;
         shiftControlInput.deltaTime = Time.deltaTime;
         shiftControlInput.shiftChangeTime = 1f;
         shiftControlInput.wheelOmega = wheelOmega;
         this.engine.ShiftControl(shiftControlInput);
         this.shiftRequest = CarEngine.ShiftState.NONE;
-        CarEngine.UpdateInput updateInput = default(CarEngine.UpdateInput);
+        CarEngine.UpdateInput updateInput = new CarEngine.UpdateInput();
         updateInput.accel = this.accel;
         updateInput.deltaTime = Time.deltaTime;
         updateInput.gravity = 9.8f;
@@ -564,7 +564,7 @@ public class CarScript : MonoBehaviour
             }
             else
             {
-                SoundManager.Play((!exellent) ? SoundManager.SoundID.SE_DRIFT_GOOD : SoundManager.SoundID.SE_DRIFT_EXCELLENT);
+                SoundManager.Play((!exellent) ? SoundManager.SoundID.SE_DRIFT_GOOD : SoundManager.SoundID.SE_DRIFT_EXCELENT);
             }
         }
         this.miniNitroDriftRating = driftRating;
@@ -589,9 +589,9 @@ public class CarScript : MonoBehaviour
                 {
                     this.carEffectScript.EnableAfterFire(this.rocketStartNitroTime);
                 }
-                if (this.carInfo != null && this.rocketStartSound.source != null)
+                if (this.carInfo != null)
                 {
-                    this.rocketStartSound.source.Play();
+                    if (this.rocketStartSound.source != null) this.rocketStartSound.source.Play();
                     this.carInfo.rocketStartResult = true;
                 }
                 this.isInUseRocketStartNitro = true;

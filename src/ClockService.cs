@@ -142,6 +142,6 @@ public class ClockService : MonoBehaviour {
 
 	void Awake()
 	{
-		lastSetServerTimeWatch = new StopWatchAndroid();
+		lastSetServerTimeWatch = Application.platform == RuntimePlatform.Android ? (IStopWatch)new StopWatchAndroid() : new StopWatch();
 	}
 }

@@ -1,3 +1,4 @@
+global using BNGRacing = GARRIREXRacing;
 using UnityEngine;
 using P31RestKit;
 
@@ -92,7 +93,7 @@ public class GARRIREXRacing : MonoBehaviour
 		}
 		public WeekMission weekMission;
 		public bool handleTouch;
-		public TeamInfo teamInfo;
+		public TeamInfo teamInfo = new TeamInfo();
 		
 		public enum PlayerSide
 		{
@@ -129,6 +130,7 @@ public class GARRIREXRacing : MonoBehaviour
 		public bool isDispTireSmoke = true;
 		public bool isDispHeadLight = true;
 		public int playerMode;
+		public enum PlayerModes { None = 0, Ai = 1, Ghost = 2 }
 		public bool disableAINitro = false;
 		public bool enableDataLogger = false;
 		public SoundManager.SoundID bgmID;
@@ -264,6 +266,8 @@ public class GARRIREXRacing : MonoBehaviour
 		TutorialRace,
 		RaceGeneric,
 	}
+
+	public enum RaceBattleError { NoError = 0 }
 	
 	private Services _service = new Services();
 	#endregion

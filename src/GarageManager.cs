@@ -95,7 +95,7 @@ public class GarageManager : MonoBehaviour
 		this.currentGarageRequest = request;
 		GARRIREXRacing.service.garageFactory.Request(request, delegate(GarageFactoryService.ResultContext result, AsyncRequestError err)
 		{
-			if (err != AsyncRequestError.Failed)
+			if (err == AsyncRequestError.Success)
 			{
 				this.UnloadGarage(true);
 				if (this.garage != null)
@@ -125,7 +125,7 @@ public class GarageManager : MonoBehaviour
 		this.currentCarRequest = request;
 		GARRIREXRacing.service.carFactory.Request(this.currentCarRequest, delegate (CarFactoryService.ResultContext result, AsyncRequestError err)
 			{
-				if (err != AsyncRequestError.Failed)
+				if (err == AsyncRequestError.Success)
 				{
 					this.normalCar = result.car;
 					this.carWheels = this.normalCar.GetComponent<CarWheels>();
@@ -295,7 +295,7 @@ public class GarageManager : MonoBehaviour
 			GARRIREXRacing.service.wheelFactory.Request(request, delegate(WheelFactoryService.ResultContext result, AsyncRequestError err)
 			{
 				this.currentWheelRequest = null;
-				if (err != AsyncRequestError.Failed)
+				if (err == AsyncRequestError.Success)
 				{
 					GARRIREXRacing.service.carFactory.SetupWheel(this.normalCar, result.wheel);
 					if (this.mirrorCar != null)
@@ -737,7 +737,7 @@ public class GarageManager : MonoBehaviour
 			GARRIREXRacing.service.assetBundleVersionCheck.Request(new object(), delegate(object o, AsyncRequestError err)
 			{
 				this.isAssetBundleVersionChecking = false;
-				if (err != AsyncRequestError.Failed)
+				if (err == AsyncRequestError.Success)
 				{
 					this.nextAssetBundleVersionCheckDate = System.DateTime.UtcNow.AddMinutes(ASSET_BUNDLE_VERSION_CHECK_INTEVAL_MIN);
 				}

@@ -295,7 +295,7 @@ public class HCAgentScript : htmlControllerBase
     private static bool isTakeGashaExecuteError(AsyncRequestError err)
     {
         return (err == AsyncRequestError.EXTERNAL_PAYMENT_EXECUTE_FAILED)
-            || (HCGoldShopScript.isBNIDError(err));
+            || (HCGoldShopScript.isLANDALINError(err));
     }
 
     private struct GashaInfo

@@ -209,7 +209,7 @@ public class HCCarBoxScript : htmlSortControllerBase
         request.carBoxCarIds = carbox_cars;
         request.garageCarIds = garage_cars;
         
-        sendSwapCarBox(request);
+        openSendPacket(request, sendSwapCarBox);
     }
     // スワップ送信
     private void sendSwapCarBox(UserCarsSwapCars.Request request)

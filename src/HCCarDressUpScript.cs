@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using BngRacing.Util;
 using JalvoDex.Protocol;
 
 public class HCCarDressUpScript : htmlControllerBase
@@ -428,7 +427,7 @@ public class HCCarDressUpScript : htmlControllerBase
 	
 	void callbackDressUpInfoPacket(JalvoDex.Protocol.CarDressUpsGetDressUpInfo.Response response, AsyncRequestError err) {
 		
-		if ( err == null ) {
+		if ( err == AsyncRequestError.Success ) {
 			
 			closeSendPacket ();
 
@@ -445,7 +444,7 @@ public class HCCarDressUpScript : htmlControllerBase
 
 	void callbackSetColorPacket(JalvoDex.Protocol.CarDressUpsSetColor.Response response, AsyncRequestError err) {
 		
-		if ( err == null ) {
+		if ( err == AsyncRequestError.Success ) {
 			
 			closeSendPacket ();
 
@@ -462,7 +461,7 @@ public class HCCarDressUpScript : htmlControllerBase
 	
 	void callbackSetWingAeroPacket(JalvoDex.Protocol.CarDressUpsSetDressUp.Response response, AsyncRequestError err) {
 		
-		if ( err == null ) {
+		if ( err == AsyncRequestError.Success ) {
 			
 			closeSendPacket ();
 
@@ -478,7 +477,7 @@ public class HCCarDressUpScript : htmlControllerBase
 
 	void callbackSetWheelPacket(JalvoDex.Protocol.CarDressUpsSetWheel.Response response, AsyncRequestError err) {
 		
-		if ( err == null ) {
+		if ( err == AsyncRequestError.Success ) {
 			closeSendPacket ();
 			webController.ChangeCarWheelObject(response.wheelId);
 			webController.NextPage (null);
@@ -491,9 +490,8 @@ public class HCCarDressUpScript : htmlControllerBase
 
 	void callbackSetNeonPacket(JalvoDex.Protocol.CarDressUpsSetNeon.Response response, AsyncRequestError err) {
 		
-		if ( err == null ) {
+		if ( err == AsyncRequestError.Success ) {
 			closeSendPacket ();
-			webController.ChangeCarNeonObject(response.neonId);
 			webController.NextPage (null);
 		}
 		else {
@@ -504,7 +502,7 @@ public class HCCarDressUpScript : htmlControllerBase
 
 	void callbackSetStickerPacket(JalvoDex.Protocol.CarDressUpsSetSticker.Response response, AsyncRequestError err) {
 		
-		if ( err == null ) {
+		if ( err == AsyncRequestError.Success ) {
 			
 			closeSendPacket ();
 
@@ -521,7 +519,7 @@ public class HCCarDressUpScript : htmlControllerBase
 
 	void callbackSendAlignment(JalvoDex.Protocol.CarDressUpsSetDressUp.Response response, AsyncRequestError err) {
 		
-		if ( err == null ) {
+		if ( err == AsyncRequestError.Success ) {
 			
 			closeSendPacket ();
 

@@ -3,16 +3,7 @@ using System;
 using System.Collections;
 using System.Text;
 using System.Collections.Generic;
-using CarSortArguments = htmlSortControllerBase.CarSortArguments;
-using CarSortSet = htmlSortControllerBase.CarSortSet;
-using carArgMap = JalvoDex.Protocol.UserCarsGetGarageCars.Response.CarMap0;
-using carData = JalvoDex.Protocol.UserCarsGetGarageCars.Response.CarMap1;
-using garageCarMap = JalvoDex.Protocol.UserCarsGetGarageCars.Response.GarageCarMap;
-using garageArgMap = JalvoDex.Protocol.UserCarsGetGarageCars.Response.GarageCarMap0;
-using garageData = JalvoDex.Protocol.UserCarsGetGarageCars.Response.GarageCarMap1;
-using headerData = ViewJson.Header;
 using playerCars = ViewJson.Schema.PlayerCars;
-using JalvoDex.JsonSchema.Response;
 using JalvoDex.Protocol;
 
 // guarages画面.

@@ -393,7 +393,7 @@ public class HCGoldShopScript : htmlControllerBase {
 	private void requestGameStoreFinishTransaction() {
 		var request = new FinishPendingTransaction.Request();
 		request.transactionIdentifier = transactionIdentifier;
-		sendGameStoreFinishTransactionPacket(request);
+		openSendPacket(request, sendGameStoreFinishTransactionPacket);
 	}
 
 	private void sendGameStoreFinishTransactionPacket(FinishPendingTransaction.Request request) {

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Text;
 using UnityEngine;
 using ContributionService;
-using ContributionService.Protocol.ShowTweetComposer;
+using static ContributionService.Protocol.ShowTweetComposer;
 
 public class HCInvitationCodeScript : htmlControllerBase
 {
@@ -87,7 +87,7 @@ public class HCInvitationCodeScript : htmlControllerBase
 			this.postFacebook(message, url);
 			break;
 		default:
-			this.webController.WebViewFatalError(WebViewErrorCode.InvitationCodePostPostArgument, true);
+			webController.WebViewFatalError(WebViewErrorCode.InvitationCodePostPostArgument, true);
 			return;
 		}
 	}

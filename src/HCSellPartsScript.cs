@@ -78,7 +78,7 @@ public class HCSellPartsScript : htmlSortControllerBase
                 return;
             }
 
-            Schema.SalePartsSelectChanged schema = salePartsInfo.Select(haveId, selected);
+            ViewJson.Schema.SalePartsSelectChanged schema = salePartsInfo.Select(haveId, selected);
             string json = Converter.ToSalePartsSelectChanged(schema);
 
             webController.NextPage(json);

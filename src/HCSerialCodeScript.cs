@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using JalvoDex.Protocol.TopInputSerialCode;
+using static JalvoDex.Protocol.TopInputSerialCode;
 
 public class HCSerialCodeScript : htmlControllerBase
 {

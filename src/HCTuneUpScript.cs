@@ -2,9 +2,9 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using JalvoDex.Json;
 using JalvoDex.Protocol;
-using JalvoDex.JsonSchema.Response;
+using Car = JalvoDex.JsonSchema.Response.Car;
+using AdvertiseInterface = AdvertiseService.Interface;
 
 /// HTMLのくるまチューン画面用コントローラー
 public class HCTuneUpScript : htmlSortControllerBase
@@ -344,7 +344,7 @@ public class HCTuneUpScript : htmlSortControllerBase
 	{
 		if (err == AsyncRequestError.NoError) {
 			closeSendPacket();
-			if (response.status == UserPartsUsePartsActivateTicket.Response.Status.SUCCESS) {
+			if (response.status == UserPartsUsePartsActivateTicket.Response.Status.Success) {
 				webController.NextPage(null);
 			} else {
 				webController.ErrorPage(null);

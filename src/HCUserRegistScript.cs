@@ -166,7 +166,7 @@ public class HCUserRegistScript : htmlControllerBase {
 		// プロトコル送信成功
 		if(err == AsyncRequestError.SUCCESS)
 		{
-			if (response.status == UsersVerify.VERIFIED) {
+			if (response.status == UsersVerify.Response.Status.Success) {
 				//確認OKなのでリクエスト終了
 				// 通信中画面を閉じる
 				closeSendPacket();

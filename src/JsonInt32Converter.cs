@@ -20,7 +20,7 @@ public class JsonInt32Converter : JsonConverter
 	{
 		if (reader.TokenType == JsonToken.Integer)
 		{
-			return Convert.ToInt32(reader.Value);
+			return Convert.ChangeType(reader.Value, objectType);
 		}
 		return serializer.Deserialize(reader);
 	}

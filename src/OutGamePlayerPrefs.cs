@@ -5,15 +5,15 @@ using System;
 public class OutGamePlayerPrefs
 {
 	//各ソート種別ごとのデフォルト値
-	public const PlayerDataScript.GarageCarSort defaultGarageCarSort = PlayerDataScript.GarageCarSort.Name;
+	public const PlayerDataScript.GarageCarSort defaultGarageCarSort = PlayerDataScript.GarageCarSort.RacingPoint;
 	public const PlayerDataScript.SortOrder defaultSortOrder = PlayerDataScript.SortOrder.Descending;
 	public const PlayerDataScript.GarageCarSort defaultSellCarSort = PlayerDataScript.GarageCarSort.RacingPoint;
 	public const PlayerDataScript.GarageCarSort defaultBuyCarSort = PlayerDataScript.GarageCarSort.Rarity;
 	public const PlayerDataScript.GarageCarSort defaultExchangeCarSort = PlayerDataScript.GarageCarSort.Rarity;
-	public const PlayerDataScript.PartsSort defaultPartsSort = PlayerDataScript.PartsSort.Name;
+	public const PlayerDataScript.PartsSort defaultPartsSort = PlayerDataScript.PartsSort.CorrectionValue;
 	public const PlayerDataScript.PartsPowerUpCategory defaultPartsCategory = PlayerDataScript.PartsPowerUpCategory.All;
 	public const PlayerDataScript.PlayerSort defaultPlayerSort = PlayerDataScript.PlayerSort.LastLogin;
-	public const PlayerDataScript.TeamSort defaultTeamSort = PlayerDataScript.TeamSort.Activity;
+	public const PlayerDataScript.TeamSort defaultTeamSort = PlayerDataScript.TeamSort.Level;
 
 	//その他の初期値
 	private const int defaultSoundVolume = 100;

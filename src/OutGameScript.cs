@@ -28,7 +28,7 @@ public class OutGameScript : MonoBehaviour
 			controller.startScene
 				= ( GARRIREXRacing.instance.raceResultParameter == null )
 				? WebController.Scene.Title
-				: WebController.Scene.RaceResult;
+				: WebController.Scene.Result;
 		}
 
 		if( ! controller.IsInitCompleted() ){

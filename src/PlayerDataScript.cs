@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using ViewJson;
-using GzipAssetLoader;
-using JalvoDex.Protocol.UserCarsGetGarageCars;
 
 [Serializable]
 public class PlayerDataScript {
@@ -205,7 +203,7 @@ public class PlayerDataScript {
         get {
             if (myCar == null)
                 return null;
-            return JalvoDex.Converter.CarJsonSchemaToCarParameter(myCar);
+            return JalvoDex.Converter.CarJsonSchemaToCarParameter(myCar, false);
         }   
     }
 
@@ -249,7 +247,7 @@ public class PlayerDataScript {
         CarParameter car = null;
         int car_have_id = haveId;
         if( haveCarDic.ContainsKey( car_have_id ) ) {
-            car = JalvoDex.Converter.CarJsonSchemaToCarParameter( haveCarDic[haveId] );
+            car = JalvoDex.Converter.CarJsonSchemaToCarParameter( haveCarDic[haveId], false );
         }
         return car;
     }

@@ -50,7 +50,7 @@ public class RaceControllerMasterScript : MonoBehaviour
 		if(isInitialClean){
 			GameObject[] delObjects = (GameObject[])FindObjectsOfType(typeof(GameObject));
 			foreach(GameObject i in delObjects){
-				if(i != GARRIREXRacing.instance.gameObject && i != this.gameObject){
+				if(i.transform.parent == null && i != GARRIREXRacing.instance.gameObject && i != this.gameObject){
 					Destroy(i);
 				}
 			}
@@ -153,7 +153,7 @@ public class RaceControllerMasterScript : MonoBehaviour
 		if(playerCarGO!=null){
 			RaceCarInformation raceCarInformation = playerCarGO.GetComponent<RaceCarInformation>();
 			if(raceCarInformation!=null){
-				PathDataScript pathData = raceCarInformation.path;
+				PathScript pathData = raceCarInformation.path;
 				if(pathData != null){
 					PathDataScript.EventsPoint[] points = pathData.FindPointSubsRateBetween( raceCarInformation.beforeRate, raceCarInformation.nowRate );
 					if(points != null){
@@ -339,7 +339,7 @@ public class RaceControllerMasterScript : MonoBehaviour
 		if(playerCarGO!=null){
 			RaceCarInformation raceCarInformation = playerCarGO.GetComponent<RaceCarInformation>();
 			if(raceCarInformation!=null){
-				PathDataScript pathData = raceCarInformation.path;
+				PathScript pathData = raceCarInformation.path;
 				if(pathData != null){
 					PathDataScript.EventsPoint[] points = pathData.FindPointSubsRateBetween( raceCarInformation.beforeRate, raceCarInformation.nowRate );
 					if(points != null){

@@ -465,7 +465,7 @@ public class RaceControllerSceneInitScript : RaceControllerComponent
         SoundManager.audioListnerTransform.position = new Vector3(0, 10000, 0);
         SoundManager.SoundID bgmId;
         
-        if (GARRIREXRacing.instance.debugParameters != null && GARRIREXRacing.instance.debugParameters.bgmID != SoundManager.SoundID.None)
+        if (GARRIREXRacing.instance.debugParameters != null && GARRIREXRacing.instance.debugParameters.bgmID != SoundManager.SoundID.NONE)
         {
             bgmId = GARRIREXRacing.instance.debugParameters.bgmID;
         }
@@ -515,9 +515,9 @@ public class RaceControllerSceneInitScript : RaceControllerComponent
     }
     void WaitLoadText()
     {
-        if (GARRIREXRacing.service.textList.lastLoadError != AsyncRequestError.None)
+        if (GARRIREXRacing.service.textList.lastLoadError != AsyncRequestError.Uninitialized)
         {
-            if (GARRIREXRacing.service.textList.lastLoadError != AsyncRequestError.None)
+            if (GARRIREXRacing.service.textList.lastLoadError != AsyncRequestError.Success)
             {
                 this.lastError = GARRIREXRacing.service.textList.lastLoadError;
                 this.updateFunction = this.StateError;

@@ -1,6 +1,6 @@
 using UnityEngine;
 using System;
-using JalvoDex.Protocol.StoryMissionsResult;
+using static JalvoDex.Protocol.StoryMissionsResult;
 using StoryMissionReady = JalvoDex.Protocol.StoryMissionReady;
 
 public class ResultReqStoryMission : ResultReqBase {

@@ -14,7 +14,7 @@ public class TextListService : MonoBehaviour
 
 	void Awake ()
 	{
-		this.lastLoadError	= AsyncRequestError.None;
+		this.lastLoadError	= AsyncRequestError.Uninitialized;
 	}
 
 	// Use this for initialization
@@ -45,7 +45,7 @@ public class TextListService : MonoBehaviour
 	
 	public void LoadText()
 	{
-		lastLoadError	= AsyncRequestError.None;
+		lastLoadError	= AsyncRequestError.Uninitialized;
 
 		AssetBundleTextFactoryService.RequestContext	context	= new AssetBundleTextFactoryService.RequestContext();
 		context.language	= Language;

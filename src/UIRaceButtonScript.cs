@@ -90,7 +90,7 @@ public class UIRaceButtonScript : MonoBehaviour
 
 	void pressButton()
 	{
-		if (pressSound != SoundManager.SoundID.UNKNOWN)
+		if (pressSound != SoundManager.SoundID.NONE)
 		{
 			SoundManager.Play(pressSound);
 		}

@@ -361,7 +361,7 @@ public class ValvanorNetworkTest : MonoBehaviour {
 					request.verifyId = verifyId;
 					GARRIREXRacing.service.bsConnection.UsersVerify(request, (result, err) => {
 						if (err == AsyncRequestError.None) {
-							if (result.status == JalvoDex.Protocol.UsersVerify.Response.Status.COMPLETE) {
+							if (result.status == JalvoDex.Protocol.UsersVerify.Response.Status.Success) {
 								grobal.userId = result.userId;
 								grobal.passPhrase = result.passphrase;
 								state = State.None;
@@ -1269,7 +1269,7 @@ public class ValvanorNetworkTest : MonoBehaviour {
 				GARRIREXRacing.service.bsConnection.StoryMissionsReady(
 					reqReady,
 					(res, err)=>{
-						if (err == AsyncRequestError.None && res.status == JalvoDex.Protocol.StoryMissionReady.Response.Status.DEFAULT) {
+						if (err == AsyncRequestError.None && res.status == (int)GARRIREXRacing.RaceBattleError.NoError) {
 							raceID = res.nextRaceParameter.raceId;
 							state = State.Result;
 						} else {

@@ -250,7 +250,7 @@ public class WebController : MonoBehaviour {
 		);
 	}
 		
-	public void WebViewFatalError(WebViewErrorCode err, bool title)
+	public void WebViewFatalError(WebViewErrorCode err, bool title = true)
 	{
 		if (err != WebViewErrorCode.None)
 		{

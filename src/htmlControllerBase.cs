@@ -10,6 +10,9 @@ public abstract class htmlControllerBase : MonoBehaviour
 
 	public static WebController webController { protected get; set; }
 
+	// UIEvent の対象端末
+	protected const int SMART_PHONE = 1, TABLET = 2;
+
 	#endregion
 
 	#region Instance Methods
@@ -75,7 +78,7 @@ public abstract class htmlControllerBase : MonoBehaviour
 	/// </summary>
 	/// <exception cref="KeyNotFoundException"></exception>
 	/// <exception cref="InvalidCastException"></exception>
-	protected string ParseString(IDictionary<string, object> args, string key, ParseStringErrCodes errcodes, bool title)
+	protected string ParseString(IDictionary<string, object> args, string key, ParseStringErrCodes errcodes, bool title = true)
 	{
 		try
 		{
@@ -99,7 +102,7 @@ public abstract class htmlControllerBase : MonoBehaviour
 	/// </summary>
 	/// <exception cref="KeyNotFoundException"></exception>
 	/// <exception cref="InvalidCastException"></exception>
-	protected bool ParseBool(IDictionary<string, object> args, string key, ParseBoolErrorCodes errcodes, bool title)
+	protected bool ParseBool(IDictionary<string, object> args, string key, ParseBoolErrorCodes errcodes, bool title = true)
 	{
 		try
 		{
@@ -125,7 +128,7 @@ public abstract class htmlControllerBase : MonoBehaviour
 	/// <exception cref="KeyNotFoundException"></exception>
 	/// <exception cref="InvalidCastException"></exception>
 	/// <exception cref="OverflowException"></exception>
-	protected int ParseInt(IDictionary<string, object> args, string key, ParseIntErrorCodes errcodes, bool title)
+	protected int ParseInt(IDictionary<string, object> args, string key, ParseIntErrorCodes errcodes, bool title = true)
 	{
 		try
 		{
@@ -156,7 +159,7 @@ public abstract class htmlControllerBase : MonoBehaviour
 	/// <exception cref="InvalidCastException"></exception>
 	/// <exception cref="ArgumentException"></exception>
 	/// <exception cref="OverflowException"></exception>
-	protected Type ParseEnum<Type>(IDictionary<string, object> args, string key, ParseEnumErrorCodes errcodes, bool title) where Type : struct
+	protected Type ParseEnum<Type>(IDictionary<string, object> args, string key, ParseEnumErrorCodes errcodes, bool title = true) where Type : struct
 	{
 		try
 		{
@@ -183,7 +186,7 @@ public abstract class htmlControllerBase : MonoBehaviour
 
 	/// <exception cref="KeyNotFoundException"></exception>
 	/// <exception cref="InvalidCastException"></exception>
-	protected Type[] ParseArray<Type>(IDictionary<string, object> args, string key, ParseArrayErrorCodes errcodes, bool title)
+	protected Type[] ParseArray<Type>(IDictionary<string, object> args, string key, ParseArrayErrorCodes errcodes, bool title = true)
 	{
 		try
 		{

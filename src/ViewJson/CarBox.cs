@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using ViewJson.Schema;
-using JalvoDex.JsonSchema.Response;
+using Car = JalvoDex.JsonSchema.Response.Car;
 using JalvoDex.Protocol;
 
 namespace ViewJson {

@@ -1,9 +1,7 @@
-using JalvoDex.JsonSchema.Response.Car;
 using UnityEngine;
 using JalvoDex.Schema;
 using System;
 using System.Collections.Generic;
-using GARRIREXRacing;
 using ViewJson.Schema;
 
 namespace ViewJson

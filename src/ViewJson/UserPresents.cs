@@ -1,8 +1,7 @@
 using System;
-using JalvoDex.JsonSchema.Response.UserPresentsGetPresentsInfo;
 using System.Collections.Generic;
 using ViewJson.Schema;
-using JalvoDex.JsonSchema.Response.UserPresentsReceive;
+using static JalvoDex.JsonSchema.Response.UserPresentsReceive;
 
 namespace ViewJson
 {

@@ -1,4 +1,4 @@
-using GARRIREXRacing;
+using static GARRIREXRacing;
 using Newtonsoft.Json;
 using System.ComponentModel;
 namespace JalvoDex.Protocol {

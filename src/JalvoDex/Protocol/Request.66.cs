@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using Newtonsoft.Json;
-using GARRIREXRacing;
+using static GARRIREXRacing;
 
 namespace JalvoDex.Protocol {
 	public class RaceReady {

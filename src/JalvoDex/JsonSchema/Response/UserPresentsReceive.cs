@@ -9,6 +9,7 @@ namespace JalvoDex.JsonSchema.Response
 		{
 			public int present_no;
 			public int result;
+			public enum RESULT { SUCCESS = 0 }
 		}
 	
 		public int gasha_point;

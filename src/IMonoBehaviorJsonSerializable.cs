@@ -1,0 +1,5 @@
+public interface IMonoBehaviorJsonSerializable
+{
+	string Serialize();
+	void Deserialize(string json);
+}

@@ -1,0 +1,4 @@
+public enum Region
+{
+	Japan,
+}

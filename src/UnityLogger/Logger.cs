@@ -1,0 +1,10 @@
+namespace UnityLogger
+{
+	public static class Logger
+	{
+		public static void W(string message)
+		{
+			UnityEngine.Debug.LogWarning(message);
+		}
+	}
+}

@@ -1,0 +1,7 @@
+namespace ViewJson.Schema
+{
+	public class ContactUs {
+		public string name;
+		public string player_id;
+	}
+}

@@ -1,0 +1,6 @@
+namespace ViewJson.Schema
+{
+	public class InputInvitationCodeResultClientDummy {
+		public int status;
+	}
+}

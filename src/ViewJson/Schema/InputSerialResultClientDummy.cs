@@ -1,0 +1,6 @@
+namespace ViewJson.Schema
+{
+	public class InputSerialResultClientDummy {
+		public int status;
+	}
+}

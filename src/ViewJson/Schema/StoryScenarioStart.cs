@@ -1,0 +1,7 @@
+namespace ViewJson.Schema
+{
+	public class StoryScenarioStart {
+		public string story;
+		public string playername;
+	}
+}
