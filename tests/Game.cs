@@ -12,16 +12,28 @@ using Xunit;
 public class Game : IDisposable
 {
 	public readonly List<string> output = new List<string>();
-	public readonly string saveFolder = Path.Combine(Path.GetTempPath(), "garrirex-test-" + Guid.NewGuid().ToString("N"));
+	public readonly string saveFolder;
+	readonly bool ownSave;
 
-	public Game(string scene = "Boot", int frames = 2)
+	// setup: runs after the host's settings, before the first scene (e.g. to point a server path elsewhere);
+	// save: a save folder kept after the game (a restart of the program), else a fresh one deleted at the end
+	public Game(string scene = "Boot", int frames = 2, Action setup = null, string save = null)
 	{
+		ownSave = save == null;
+		saveFolder = save ?? Path.Combine(Path.GetTempPath(), "garrirex-test-" + Guid.NewGuid().ToString("N"));
 		HostLoop.Reset();
 		HostLoop.output = output.Add;
-		Settings.Apply(Settings.FindRepoRoot(), saveFolder);
+		Settings.Apply(RepoRoot(), saveFolder);
+		if (setup != null) setup();
 		HostLoop.sceneBuilder = Scenes.Build;
 		UnityEngine.SceneManagement.SceneManager.LoadScene(scene);
 		HostProgram.Frames(frames);
+	}
+
+	// the repository this file was compiled from (the test's working folder may be elsewhere)
+	static string RepoRoot([System.Runtime.CompilerServices.CallerFilePath] string path = null)
+	{
+		return Path.GetDirectoryName(Path.GetDirectoryName(path));
 	}
 
 	public Game Type(params string[] lines)
@@ -37,6 +49,6 @@ public class Game : IDisposable
 	public void Dispose()
 	{
 		HostLoop.Reset();
-		try { Directory.Delete(saveFolder, true); } catch (IOException) { }
+		if (ownSave) try { Directory.Delete(saveFolder, true); } catch (IOException) { }
 	}
 }
