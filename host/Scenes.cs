@@ -4,7 +4,7 @@ using System;
 using System.Reflection;
 using UnityEngine;
 
-public static class Scenes
+public static partial class Scenes
 {
 	public static void Build(string name)
 	{
@@ -12,7 +12,9 @@ public static class Scenes
 		case "Boot": Boot(); break;
 		case "TitleLogo": TitleLogo(); break;
 		case "OutGame": OutGame(); break;
-		default: HostLoop.Print("[host] scene " + name + " has no objects here"); break;
+		case "Race": Race(); break;
+		default:
+			if (DebugScene(name)) break; HostLoop.Print("[host] scene " + name + " has no objects here"); break;
 		}
 	}
 
@@ -35,7 +37,7 @@ public static class Scenes
 	}
 
 	// Boot: the persistent GARRIREXRacing prefab (AudioHolder with the sound sources, EffectLightBlurCamera) and BootScript.
-	static void Boot()
+	static void Boot(bool bootScript = true)
 	{
 		if (GARRIREXRacing.instance == null) {
 			var root = new GameObject("GARRIREXRacing");
@@ -54,7 +56,7 @@ public static class Scenes
 			root.SetActive(true);
 			root.AddComponent<GARRIREXRacing>();
 		}
-		new GameObject("Boot").AddComponent<BootScript>();
+		if (bootScript) new GameObject("Boot").AddComponent<BootScript>();
 	}
 
 	static void TitleLogo()
@@ -130,6 +132,10 @@ public static class Scenes
 		Wire(controller, "mainPageScript", main);
 		Wire(controller, "tutorialScript", tutorial);
 		Wire(controller, "prefabViewCarUI", ViewCarUIPrefab());
+		var garageCamera = new GameObject("GarageCamera");
+		garageCamera.tag = "GarageCamera";
+		garageCamera.AddComponent<Camera>();
+		garageCamera.AddComponent<GarageCameraController>();
 		web.SetActive(true);
 	}
 

@@ -22,6 +22,9 @@ public partial class BsConnectionDummyService
 		next.player.avatarIconPath = avatar != null ? avatar.icon_path : string.Empty;
 		next.enemy.avatarIconPath = mission.avatar_id;
 		next.unlockNitro = true;
+		// 究極ドリフトの確率: レースパラメータのマスターから (プレイヤー id 1, 敵 id 5)
+		next.player.driftUltimateProbability = Array.Find(db.mstRaceTable, r => r.id == 1).drift_ultimate_probability;
+		next.enemy.driftUltimateProbability = Array.Find(db.mstRaceTable, r => r.id == 5).drift_ultimate_probability;
 	}
 
 	AsyncRequestError StartRace(string id)
@@ -37,7 +40,7 @@ public partial class BsConnectionDummyService
 	// 走ったのが今挑戦中のストーリーミッションか (勝てば進む)
 	bool IsCurrentStoryRace(string id)
 	{
-		return raceStory && raceStarted && id == raceId && raceMission.world_id == U.lastStoryMissionWorld
+		return raceStory && id == raceId && raceMission.world_id == U.lastStoryMissionWorld
 			&& raceMission.stage_id == U.lastStoryMissionStage && raceMission.mission_id == U.lastStoryMissionMissionCount;
 	}
 
@@ -45,7 +48,7 @@ public partial class BsConnectionDummyService
 	AsyncRequestError EndRace(string id, bool isWin, out Dictionary<string, object> raw)
 	{
 		raw = null;
-		if (raceMission == null || !raceStarted || id != raceId)
+		if (raceMission == null || id != raceId)
 		{
 			return Refused;
 		}
@@ -69,6 +72,8 @@ public partial class BsConnectionDummyService
 		if (raceStory)
 		{
 			result.story_mission = new R.RaceResult.StoryMission { is_tutorial = mission.world_id == 0 };
+			// チュートリアルレースの結果でフェーズ 30 (このクライアントは api/tutorial/race_end を呼ばない)
+			if (mission.world_id == 0) TutorialPhase(30);
 		}
 		else
 		{

@@ -47,7 +47,7 @@ public partial class BsConnectionDummyService
 		var cost = gasha.price * num;
 		if (cost > (gold ? U.gold : U.coin))
 		{
-			return NotEnough;
+			return AsyncRequestError.EXTERNAL_PAYMENT_EXECUTE_FAILED;	// HCAgentScript が見る支払いの失敗
 		}
 		U.gold -= gold ? cost : 0;
 		U.coin -= gold ? 0 : cost;

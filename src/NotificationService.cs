@@ -7,16 +7,17 @@ public class NotificationService : MonoBehaviour, INotificationService
 	private enum ID { MaxGasoline = 1, NextLoginBonus, NotLogin, EventEnemyLeave, EventEnemyClosed }
 	private const int notLoginSeconds = 3 * 24 * 60 * 60;	// 最後の起動から三日
 
-	private string title = string.Empty;
+	private string title = string.Empty;	// 最後に設定された題名 (イベント敵の通知用)
+	private string maxGasolineTitle, nextLoginBonusTitle, notLoginTitle;
 	private string maxGasolineMessage, nextLoginBonusMessage, notLoginMessage;
 	private DateTime lastLoginBonusDate = DateTime.MinValue;
 	private DateTime eventLeaveTime, eventClosedTime;
 	private int eventOffset1, eventOffset2;
 	private string eventMessage1, eventMessage2;
 
-	public void SetMaxGasolineNotificationMessage(string title, string message) { this.title = title; maxGasolineMessage = message; }
-	public void SetNextLoginBonusNotificationMessage(string title, string message) { this.title = title; nextLoginBonusMessage = message; }
-	public void SetNotLoginNotificationMessage(string title, string message) { this.title = title; notLoginMessage = message; }
+	public void SetMaxGasolineNotificationMessage(string title, string message) { this.title = maxGasolineTitle = title; maxGasolineMessage = message; }
+	public void SetNextLoginBonusNotificationMessage(string title, string message) { this.title = nextLoginBonusTitle = title; nextLoginBonusMessage = message; }
+	public void SetNotLoginNotificationMessage(string title, string message) { this.title = notLoginTitle = title; notLoginMessage = message; }
 
 	public DateTime lastGotLoginBonusDate {
 		set { lastLoginBonusDate = value; RefleshLocalNotification(); }
@@ -48,7 +49,7 @@ public class NotificationService : MonoBehaviour, INotificationService
 
 	public void RegisterMaxGasoline(PlayerDataScript data)
 	{
-		Send(ID.MaxGasoline, ViewJson.Converter.GetMaxGasoline(data), maxGasolineMessage, OutGamePlayerPrefs.notificationGasoline);
+		Send(ID.MaxGasoline, ViewJson.Converter.GetMaxGasoline(data), maxGasolineTitle, maxGasolineMessage, OutGamePlayerPrefs.notificationGasoline);
 	}
 
 	public void RefleshLocalNotification()
@@ -56,10 +57,10 @@ public class NotificationService : MonoBehaviour, INotificationService
 		NotificationHandler.ClearLocalNotifications();
 		RegisterMaxGasoline(GARRIREXRacing.instance.playerData);
 		if (lastLoginBonusDate != DateTime.MinValue)
-			Send(ID.NextLoginBonus, (lastLoginBonusDate.ToLocalTime().Date.AddDays(1) - DateTime.Now).TotalSeconds, nextLoginBonusMessage, OutGamePlayerPrefs.notificationLogin);
-		Send(ID.NotLogin, notLoginSeconds, notLoginMessage, true);
-		Send(ID.EventEnemyLeave, (eventLeaveTime - DateTime.Now).TotalSeconds - eventOffset1, eventMessage1, OutGamePlayerPrefs.notificationBossBattle);
-		Send(ID.EventEnemyClosed, (eventClosedTime - DateTime.Now).TotalSeconds - eventOffset2, eventMessage2, OutGamePlayerPrefs.notificationBossBattle2);
+			Send(ID.NextLoginBonus, (lastLoginBonusDate.ToLocalTime().Date.AddDays(1) - DateTime.Now).TotalSeconds, nextLoginBonusTitle, nextLoginBonusMessage, OutGamePlayerPrefs.notificationLogin);
+		Send(ID.NotLogin, notLoginSeconds, notLoginTitle, notLoginMessage, true);
+		Send(ID.EventEnemyLeave, (eventLeaveTime - DateTime.Now).TotalSeconds - eventOffset1, title, eventMessage1, OutGamePlayerPrefs.notificationBossBattle);
+		Send(ID.EventEnemyClosed, (eventClosedTime - DateTime.Now).TotalSeconds - eventOffset2, title, eventMessage2, OutGamePlayerPrefs.notificationBossBattle2);
 	}
 
 	public void RefleshPusuNotification()
@@ -70,7 +71,7 @@ public class NotificationService : MonoBehaviour, INotificationService
 			NotificationHandler.UnregisterRemoteNotification();
 	}
 
-	private void Send(ID id, double seconds, string message, bool enabled)
+	private void Send(ID id, double seconds, string title, string message, bool enabled)
 	{
 		if (enabled && seconds > 0 && !string.IsNullOrEmpty(message))
 			NotificationHandler.SendLocalNotification((int)seconds, title, message, (int)id);

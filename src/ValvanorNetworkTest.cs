@@ -171,7 +171,7 @@ public class ValvanorNetworkTest : MonoBehaviour {
 				currentModule.Update();
 				// 終了判定
 				if (currentModule.testFinished) {
-					Log("Current module finished. name:" + currentModule.GetType().Name);
+					Log("Current module finished. name:" + currentModule.GetType().Name + " testResult:" + currentModule.testResult);
 					currentModule.OnDisable();
 					// 次のテストへ
 					moduleSelectIndex++;
@@ -234,6 +234,7 @@ public class ValvanorNetworkTest : MonoBehaviour {
 	}
 	
 	void Log(string message) {
+		Debug.Log(message);
 	}
 
 	// Test Modules
@@ -256,9 +257,11 @@ public class ValvanorNetworkTest : MonoBehaviour {
 		public virtual void Update() {}
 
 		protected void Log(object message) {
+			Debug.Log(message);
 		}
 		
 		protected void Error(object message) {
+			Debug.LogError(message);
 			testResult = TestResult.Error;
 		}
 		
@@ -396,6 +399,7 @@ public class ValvanorNetworkTest : MonoBehaviour {
 	public class GetBase : Module {
 		public override void Start () {
 			var request = new JalvoDex.Protocol.GetBase.Request();
+			request.reference = GARRIREXRacing.instance.playerData;
 			GARRIREXRacing.service.bsConnection.GetBase(request, (result, err) => {
 				if (err == AsyncRequestError.None) {
 					Success();

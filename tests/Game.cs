@@ -22,6 +22,8 @@ public class Game : IDisposable
 		ownSave = save == null;
 		saveFolder = save ?? Path.Combine(Path.GetTempPath(), "garrirex-test-" + Guid.NewGuid().ToString("N"));
 		HostLoop.Reset();
+		// a new start of the program: the web view is set up again
+		typeof(WebController).GetField("isInitCompleted", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, false);
 		HostLoop.output = output.Add;
 		Settings.Apply(RepoRoot(), saveFolder);
 		if (setup != null) setup();

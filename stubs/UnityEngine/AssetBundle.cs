@@ -1,6 +1,7 @@
 // Stand-in for Unity's UnityEngine.AssetBundle (not the engine). Bundles here are placeholders in this project's own plain format:
 // a JSON object {"mainAsset": "<name>", "assets": {"<name>": {"type": "TextAsset", "text": "..."}, "<other>": {"type": "GameObject"}}}.
-// A TextAsset holds the given text; a GameObject is a blank placeholder prefab named after the asset (not in the scene;
+// A TextAsset holds the given text; a GameObject is a blank placeholder prefab named after the asset, with the optional
+// "tag" and blank "children": [{"name": ..., "tag": ...}] (model nodes the code looks up by tag) (not in the scene;
 // Instantiate makes live copies). A file that is not such a JSON object is a bundle whose main asset is a TextAsset with the
 // file's text, named after the file.
 using System;
@@ -24,7 +25,9 @@ namespace UnityEngine
 			try { json = JObject.Parse(text); } catch (Exception) { }
 			if (json?["assets"] is JObject list) {
 				foreach (var p in list.Properties()) {
-					bundle.assets.Add((string)p.Value["type"] == "TextAsset" ? new TextAsset(p.Name, (string)p.Value["text"]) : (Object)GameObject.Asset(p.Name));
+					Object asset = (string)p.Value["type"] == "TextAsset" ? new TextAsset(p.Name, (string)p.Value["text"]) : (Object)GameObject.Asset(p.Name, p.Value["children"] as JArray);
+					if (asset is GameObject go && p.Value["tag"] != null) go.tag = (string)p.Value["tag"];
+					bundle.assets.Add(asset);
 				}
 				bundle.mainAsset = bundle.assets.FirstOrDefault(a => a.name == (string)json["mainAsset"]);
 			} else {

@@ -1,5 +1,5 @@
 // Stand-in for Unity's immediate-mode GUI (not the engine): nothing is drawn; a button or toggle is clicked when the host
-// has queued a click on its text (HostLoop.Click), and only while GUI.enabled.
+// has queued a click on its text (HostLoop.Click), and only while GUI.enabled; the labels drawn right after a click are printed.
 namespace UnityEngine
 {
 	public class GUIStyle
@@ -41,12 +41,19 @@ namespace UnityEngine
 		public static void DrawTexture(Rect position, Texture image) { }
 		public static void SetNextControlName(string name) { }
 
-		internal static bool Clicked(string text) { return enabled && HostLoop.TakeClick(text); }
+		// the screen after a click: its labels are printed ("[label] text") in the next OnGUI pass
+		internal static int labelFrame = -1;
+		internal static bool Clicked(string text)
+		{
+			if (!enabled || !HostLoop.TakeClick(text)) return false;
+			labelFrame = Time.frameCount + 1;
+			return true;
+		}
 	}
 
 	public class GUILayout
 	{
-		public static void Label(string text, params GUILayoutOption[] options) { }
+		public static void Label(string text, params GUILayoutOption[] options) { if (Time.frameCount == GUI.labelFrame) HostLoop.Print("[label] " + text); }
 		public static bool Button(string text, params GUILayoutOption[] options) { return GUI.Clicked(text); }
 		public static bool Button(string text, GUIStyle style, params GUILayoutOption[] options) { return GUI.Clicked(text); }
 		public static bool Toggle(bool value, string text, params GUILayoutOption[] options) { return GUI.Clicked(text) ? !value : value; }

@@ -20,10 +20,15 @@ namespace UnityEngine
 		}
 
 		// A placeholder prefab (asset bundle / Resources): not part of the scene, never awake; Instantiate makes live copies.
-		internal static GameObject Asset(string name)
+		internal static GameObject Asset(string name, Newtonsoft.Json.Linq.JArray children = null)
 		{
 			var go = new GameObject(name) { isAsset = true };
 			HostLoop.objects.Remove(go);
+			if (children != null) foreach (var c in children) {
+				var child = Asset((string)c["name"]);
+				child.tag = (string)c["tag"] ?? "Untagged";
+				child.transform.Attach(go.transform);
+			}
 			return go;
 		}
 

@@ -79,10 +79,13 @@ namespace UnityEngine
 			}
 			objects.Clear(); behaviours.Clear(); starts.Clear(); routines.Clear(); destroys.Clear(); clicks.Clear();
 			pendingScene = null;
+			GUI.labelFrame = -1;
 			Resources.cache.Clear();
+			PlayerPrefs.prefs = null;
 			Time.time = Time.deltaTime = Time.smoothDeltaTime = Time.unscaledDeltaTime = Time.realtimeSinceStartup = 0f;
 			Time.timeScale = 1f;
 			Time.frameCount = 0;
+			Random.InitState(0);
 		}
 
 		static void Each(string message)

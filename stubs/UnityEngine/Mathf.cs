@@ -1,5 +1,5 @@
 // Stand-in for Unity's UnityEngine.Mathf and UnityEngine.Random (not the engine): float math with Unity's semantics;
-// Random draws from one System.Random.
+// Random draws from one System.Random (InitState reseeds it).
 using System;
 
 namespace UnityEngine
@@ -47,7 +47,8 @@ namespace UnityEngine
 
 	public static class Random
 	{
-		static readonly System.Random rng = new System.Random();
+		static System.Random rng = new System.Random();
+		public static void InitState(int seed) { rng = new System.Random(seed); }
 		// In [0, 1], both ends included.
 		public static float value => (float)(rng.Next(0, 0x1000001) / (double)0x1000000);
 		// float: min and max included; int: max excluded.
