@@ -130,7 +130,7 @@ public class GARRIREXRacing : MonoBehaviour
 		public bool isDispTireSmoke = true;
 		public bool isDispHeadLight = true;
 		public int playerMode;
-		public enum PlayerModes { None = 0, Ai = 1, Ghost = 2 }
+		public enum PlayerModes { Ai = 1, Ghost = 2 }
 		public bool disableAINitro = false;
 		public bool enableDataLogger = false;
 		public SoundManager.SoundID bgmID;

@@ -43,8 +43,4 @@ public class UIManagerScript : MonoBehaviour
 		h(string.IsNullOrEmpty(json) ? null : JsonHelper.Deserialize<IDictionary<string, object>>(json));
 	}
 
-	// Web View からのエラー通知
-	public void sendError(int code) {
-		if (ErrorHandler != null) ErrorHandler(code);
-	}
 }

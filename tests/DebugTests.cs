@@ -140,9 +140,9 @@ public class DebugTests : IDisposable
 			game.Type("click アセットバンドルをローカルから読む", "click ゲーム開始", "frames 20");
 			Assert.True(GARRIREXRacing.service.assetBundlePath.isDebugPathUsed);
 			Assert.Equal("file:///" + Path.Combine(Application.streamingAssetsPath, "Debug") + "/abver.unity3d", GARRIREXRacing.service.assetBundlePath.GetAssetBundleURL("abver.unity3d"));
-			// there is no StreamingAssets/Debug/Android folder of bundles here: the version table can't be loaded
-			Assert.StartsWith("[dialog " + (int)AsyncRequestError.AssetBundleLoadFaild + "]", game.Last("[dialog"));
-			Assert.DoesNotContain("[scene] OutGame", game.output);
+			// the debug folder holds the same bundles (links to the server folder's): the game starts from them
+			Assert.Contains("[scene] OutGame", game.output);
+			Assert.EndsWith("/title.html", game.Last("[webview] load"));
 		}
 	}
 

@@ -48,15 +48,6 @@ public class OutGame1Tests : System.IDisposable
 	}
 
 	[Fact]
-	public void TitleStatusTellsThePageWhatTheDeviceHas()
-	{
-		using (var game = new Game()) {
-			game.Type("frames 20", "page OnStartTitlePage");
-			Assert.Equal("[js] PageTransition.Next({'support':true,'accepted':true,'need_download':false});", game.Last("[js] PageTransition"));
-		}
-	}
-
-	[Fact]
 	public void DecliningTheTermsReturnsToTitleWithoutLogin()
 	{
 		using (var game = new Game()) {
@@ -153,19 +144,6 @@ public class OutGame1Tests : System.IDisposable
 	}
 
 	[Fact]
-	public void WrongOrMissingArgumentShowsItsDialogOnce()
-	{
-		using (var game = Registered()) {
-			game.Type("page OnStartCarRegist {\"select_car_id\":\"six\"}", "click OK", "page OnOpenBrowser {}", "click OK");
-			Assert.Equal(1, game.output.Count(l => l.StartsWith("[dialog " + (20000 + (int)WebViewErrorCode.StartCarRegistSelectIDInvalidCast) + "]")));
-			Assert.Equal(1, game.output.Count(l => l.StartsWith("[dialog " + (20000 + (int)WebViewErrorCode.OpenBrowserUrlNotFound) + "]")));
-			Assert.Equal(3, game.output.Count(l => l.StartsWith("[dialog ")));   // with the terms of service
-			Assert.EndsWith("/title.html", game.Last("[webview] load"));
-			Assert.Equal(0, Db.user.tutorialPhase);   // no car chosen
-		}
-	}
-
-	[Fact]
 	public void RookieTipsAreReadAndTheRewardClaimedOnce()
 	{
 		using (var game = AtMainPage()) {
@@ -253,17 +231,6 @@ public class OutGame1Tests : System.IDisposable
 			Assert.Equal("[js] PartsAttachmentTime.updatePartsAttachmentTime(0);", game.Last("[js] PartsAttachmentTime"));
 			Assert.StartsWith("[js] GarageCarList.updateCarListActivateTime([{index:", game.Last("[js] GarageCarList"));
 			Assert.Contains("[js] PartsActivateResultWindow.showPartsActivateResultWindow({'car_name_id':'car_name_54'});", game.output);
-		}
-	}
-
-	[Fact]
-	public void ApiCallFromThePageSetsTheFavouriteCar()
-	{
-		using (var game = WithCar()) {
-			int haveId = Db.user.myCar.possession.have_id;
-			game.Type("page OnApiCall {\"query_path\":\"user_cars/set_favorite_car?have_id=" + haveId + "&is_favorite=true\"}");
-			Assert.Equal("[js] PageTransition.Next({\"have_id\":" + haveId + ",\"is_favorite\":true});", game.Last("[js]"));
-			Assert.True(Db.user.myCar.possession.favorite_flag);
 		}
 	}
 

@@ -28,7 +28,7 @@ public class WebViewTests
 	{
 		using (var game = new Game()) {
 			game.Type("frames 10", "page OnApiCall " + args);
-			Assert.StartsWith("[dialog " + (20000 + (int)code) + "]", game.Last("[dialog"));
+			Assert.Equal(new[] { "[dialog " + (20000 + (int)code) + "]" }, game.output.Where(l => l.StartsWith("[dialog")).Select(l => l.Substring(0, l.IndexOf(']') + 1)));
 			Assert.Equal(1, TitleLoads(game));
 			game.Type("click OK");
 			Assert.Equal(2, TitleLoads(game));

@@ -3,7 +3,7 @@ using System;
 
 namespace UnityEngine
 {
-	public struct jvalue { public long j; }
+	public struct jvalue { }
 
 	public static class AndroidJNI
 	{

@@ -15,5 +15,5 @@ namespace UnityEngine
 		IPhonePlayer = 8, Android = 11, LinuxPlayer = 13
 	}
 
-	public enum KeyCode { None = 0, Escape = 27, C = 99 }
+	public enum KeyCode { Escape = 27, C = 99 }
 }

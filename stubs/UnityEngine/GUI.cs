@@ -38,7 +38,6 @@ namespace UnityEngine
 
 		public static void BeginGroup(Rect position) { }
 		public static void EndGroup() { }
-		public static void DrawTexture(Rect position, Texture image) { }
 		public static void SetNextControlName(string name) { }
 
 		// the screen after a click: its labels are printed ("[label] text") in the next OnGUI pass

@@ -16,7 +16,6 @@ namespace UnityEngine
 
 		public virtual string name { get { return _name; } set { _name = value; } }
 		public HideFlags hideFlags { get; set; }
-		public int GetInstanceID() { return id; }
 		public override string ToString() { return name + " (" + GetType().FullName + ")"; }
 		public override bool Equals(object other) { return other is Object o ? this == o : other == null && !this; }
 		public override int GetHashCode() { return id; }

@@ -1,22 +1,22 @@
 // Stand-in for Unity's rendering types (not the engine): Camera, Renderer, Material, Shader, textures, meshes, lights,
-// RenderSettings, Gizmos, fonts. Inert data holders: they keep what is set on them; nothing is drawn.
+// RenderSettings, Gizmos, fonts, ParticleSystem. Inert data holders: they keep what is set on them; nothing is drawn.
 using System.Collections.Generic;
 using System.Linq;
 
 namespace UnityEngine.Rendering
 {
-	public enum ShadowCastingMode { Off, On, TwoSided, ShadowsOnly }
+	public enum ShadowCastingMode { Off, On }
 }
 
 namespace UnityEngine
 {
-	public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Depth = 3, Nothing = 4 }
-	public enum FogMode { Linear = 1, Exponential = 2, ExponentialSquared = 3 }
-	public enum LightType { Spot, Directional, Point, Area }
+	public enum CameraClearFlags { Skybox = 1, SolidColor = 2 }
+	public enum FogMode { Linear = 1, ExponentialSquared = 3 }
+	public enum LightType { Spot, Directional, Point }
 	public enum TextureFormat { RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
-	public enum RenderTextureFormat { ARGB32 = 0, Depth = 1 }
-	public enum RenderTextureReadWrite { Default, Linear, sRGB }
-	public enum TextAlignment { Left, Center, Right }
+	public enum RenderTextureFormat { ARGB32 }
+	public enum RenderTextureReadWrite { Default }
+	public enum TextAlignment { Left, Center }
 
 	public class Camera : Behaviour
 	{
@@ -27,7 +27,7 @@ namespace UnityEngine
 		public RenderTexture targetTexture;
 
 		// Enabled cameras of active objects; "main" is the first one tagged MainCamera; none renders now, so no current.
-		public static Camera[] allCameras => FindObjectsOfType<Camera>().Where(c => c.enabled && c.gameObject.activeInHierarchy).ToArray();
+		public static Camera[] allCameras => FindObjectsOfType<Camera>().Where(c => c.enabled).ToArray();
 		public static Camera main => allCameras.FirstOrDefault(c => c.tag == "MainCamera");
 		public static Camera current => null;
 
@@ -85,8 +85,8 @@ namespace UnityEngine
 	public class LineRenderer : Renderer
 	{
 		public bool useWorldSpace = true;
-		public float startWidth = 1f, endWidth = 1f;
-		public Color startColor = Color.white, endColor = Color.white;
+		float startWidth = 1f, endWidth = 1f;
+		Color startColor = Color.white, endColor = Color.white;
 		Vector3[] positions = new Vector3[0];
 		public void SetWidth(float start, float end) { startWidth = start; endWidth = end; }
 		public void SetColors(Color start, Color end) { startColor = start; endColor = end; }
@@ -141,7 +141,7 @@ namespace UnityEngine
 		public Shader shader;
 		public int renderQueue = 2000;
 
-		public Material(Shader shader) { this.shader = shader; name = ""; }
+		public Material(Shader shader) { this.shader = shader; }
 		public Material(Material source)
 		{
 			shader = source.shader; name = source.name; renderQueue = source.renderQueue;
@@ -256,16 +256,13 @@ namespace UnityEngine
 		public string text = "";
 		public TextAlignment alignment;
 	}
-}
 
-namespace UnityEngine
-{
 	public class ParticleSystem : Component
 	{
-		public bool playOnAwake = true, isPlaying;
-		bool emissionEnabled = true;
-		public void Play() { isPlaying = true; }
-		public void Stop() { isPlaying = false; }
+		public bool playOnAwake = true;
+		bool playing, emissionEnabled = true;
+		public void Play() { playing = true; }
+		public void Stop() { playing = false; }
 		public EmissionModule emission => new EmissionModule { ps = this };
 
 		// As Unity: a handle on the system's emission settings.
