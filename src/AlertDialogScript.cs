@@ -3,7 +3,6 @@ public class AlertDialogScript
 {
 	public enum ButtonType
 	{
-		OK,
 		OKCancel,
 	}
 }

@@ -9,12 +9,7 @@ public class RaceAiGhostDataParameter
     // RaceCarInformation.DriftTiming と同じ番号.
     public enum DriftTiming
     {
-        None,
-        Early,
-        Late,
-        Good,
-        Excellent,
-        Ultimate,
+        Ultimate = 5,
     }
 
     [Serializable]

@@ -46,6 +46,9 @@ public class ServerTests
 			Assert.Equal(AsyncRequestError.Success, Ask<UserCarsGetGarageCars.Response>(cb => Server.UserCarsGetGarageCars(new UserCarsGetGarageCars.Request { reference = Player }, cb)).err);
 			Assert.Equal(Db.user.cars.Count, Player.GetHaveCarArray().Length);
 			Assert.Equal(30204, Player.myCar.common.id);
+			// each answer sets the client's server clock
+			HostProgram.Frames(1);
+			Assert.InRange((GARRIREXRacing.service.clockService.serverTime - DateTime.UtcNow).TotalSeconds, -60, 60);
 			int coin = Player.serverRawPlayerBase.coin, gasoline = Player.serverRawPlayerBase.gasoline;
 
 			var ready = Ask<StoryMissionReady.Response>(cb => Server.StoryMissionsReady(new StoryMissionReady.Request { world_id = 1, stage_id = 1, mission_id = 0 }, cb));

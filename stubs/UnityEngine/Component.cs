@@ -1,5 +1,4 @@
 // Stand-in for Unity's UnityEngine.Component (not the engine): a part of a GameObject; forwards to it. Awake runs on first activation.
-using System;
 
 namespace UnityEngine
 {
