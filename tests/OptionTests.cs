@@ -327,7 +327,7 @@ public class OptionTests : IDisposable
 	{
 		Func<int> loads = () => game.output.Count(l => l.StartsWith("[webview] load ") && l.EndsWith("/Maintenance/maintenance.html"));
 		for (int i = 0; i < 1000 && loads() < n; i++) {
-			System.Threading.Thread.Sleep(1);
+			System.Threading.Thread.Sleep(5);
 			game.Type("frames 1");
 		}
 		return loads();
