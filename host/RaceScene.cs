@@ -10,7 +10,8 @@ public static partial class Scenes
 		var controller = new GameObject("RaceController");
 		controller.tag = "GameController";
 		controller.SetActive(false);
-		controller.AddComponent<RaceControllerMasterScript>();
+		// the scene's value: in Unity FindObjectsOfType also returns the children of GARRIREXRacing (AudioHolder ...)
+		controller.AddComponent<RaceControllerMasterScript>().isInitialClean = false;
 		controller.GetComponent<RaceDatabase>().uiMainPrefab = RaceUIPrefab();
 		controller.SetActive(true);
 	}

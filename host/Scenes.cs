@@ -36,6 +36,9 @@ public static partial class Scenes
 		return go;
 	}
 
+	// the car's sounds: SoundManager.InstantiateObj copies the AudioHolder child named as the id (its sid2fn name)
+	static readonly string[] Sounds3D = { "SE_ENGINE_1P", "SE_ENGINE_2P", "SE_ROCKET_START", "SE_DRIFT_SKID_1P", "SE_DRIFT_SKID_2P", "SE_NITRO_LOOP", "SE_NITRO_ON_3D" };
+
 	// Boot: the persistent GARRIREXRacing prefab (AudioHolder with the sound sources, EffectLightBlurCamera) and BootScript.
 	static void Boot(bool bootScript = true)
 	{
@@ -46,9 +49,12 @@ public static partial class Scenes
 			audio.AddComponent<SoundManager>();
 			Child(audio, "Listener");
 			var sources = Child(audio, "sources");
+			// the cues SoundManager's sid2fn patterns find ("^SE\d\d_CHECKBOX$" for SE_CHECK), jingles included
 			foreach (SoundManager.SoundID id in Enum.GetValues(typeof(SoundManager.SoundID))) {
-				string s = id.ToString();
-				if (s.StartsWith("SE_")) sources.AddComponent<CriAtomSource>().cueName = "SE01_" + s.Substring(3);
+				string s = id == SoundManager.SoundID.SE_CHECK ? "SE_CHECKBOX" : id.ToString();
+				var holder = Array.IndexOf(Sounds3D, s) >= 0 ? Child(audio, s) : sources;
+				if (s.StartsWith("SE_")) holder.AddComponent<CriAtomSource>().cueName = "SE01_" + s.Substring(3);
+				if (s.StartsWith("JNG_")) holder.AddComponent<CriAtomSource>().cueName = "JNG01_" + s.Substring(4);
 			}
 			var blur = Child(root, "EffectLightBlurCamera");
 			blur.AddComponent<Camera>();

@@ -589,9 +589,9 @@ public class CarScript : MonoBehaviour
                 {
                     this.carEffectScript.EnableAfterFire(this.rocketStartNitroTime);
                 }
-                if (this.carInfo != null)
+                if (this.carInfo != null && this.rocketStartSound.source != null)
                 {
-                    if (this.rocketStartSound.source != null) this.rocketStartSound.source.Play();
+                    this.rocketStartSound.source.Play();
                     this.carInfo.rocketStartResult = true;
                 }
                 this.isInUseRocketStartNitro = true;

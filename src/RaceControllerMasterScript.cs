@@ -50,7 +50,7 @@ public class RaceControllerMasterScript : MonoBehaviour
 		if(isInitialClean){
 			GameObject[] delObjects = (GameObject[])FindObjectsOfType(typeof(GameObject));
 			foreach(GameObject i in delObjects){
-				if(i.transform.parent == null && i != GARRIREXRacing.instance.gameObject && i != this.gameObject){
+				if(i != GARRIREXRacing.instance.gameObject && i != this.gameObject){
 					Destroy(i);
 				}
 			}

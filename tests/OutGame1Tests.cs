@@ -238,9 +238,12 @@ public class OutGame1Tests : System.IDisposable
 	public void SoundControlVersionLanguageAndBrowserSchemes()
 	{
 		using (var game = new Game()) {
-			game.Type("frames 20", "page OnControlSound {\"SE\":\"Decide\"}", "page OnGetVersion", "page OnGetLanguage",
+			game.Type("frames 20", "page OnControlSound {\"SE\":\"Decide\"}", "page OnControlSound {\"SE\":\"Check\"}", "page OnControlSound {\"SE\":\"Fanfare\"}",
+				"page OnGetVersion", "page OnGetLanguage",
 				"page OnOpenBrowser {\"url\":\"https://example.com/help\"}", "page OnOpenBrowser {\"url\":\"file:///etc/passwd\"}");
 			Assert.Contains("[sound] play /SE01_DECIDE", game.output);
+			Assert.Contains("[sound] play /SE01_CHECKBOX", game.output);
+			Assert.Contains("[sound] play /JNG01_RESULT_ITEM_GET", game.output);
 			Assert.Contains("[js] PageTransition.Next(\"" + GARRIREXRacingBuildInfomation.bundleVersion + "\");", game.output);
 			Assert.Contains("[js] PageTransition.Next(\"ja\");", game.output);
 			Assert.Equal(new[] { "[openurl] https://example.com/help" }, game.output.Where(l => l.StartsWith("[openurl]")));

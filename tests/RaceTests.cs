@@ -81,6 +81,7 @@ public class RaceTests : IDisposable
 			game.Type("press Skip", "wait 3.2", "press Accel", "wait 1");
 			Assert.InRange(PlayerInfo.startRpm, Player.rocketStartMinRpm, Player.rocketStartMaxRpm);
 			Assert.True(PlayerInfo.rocketStartResult);
+			Assert.Contains("[sound] play /SE01_ROCKET_START", game.output);
 		}
 		using (var game = MissionRace()) {
 			game.Type("press Skip", "wait 6");
@@ -126,7 +127,7 @@ public class RaceTests : IDisposable
 		using (var game = MissionRace()) {
 			game.Type("press Skip", "wait 13.5", "press Drift", "wait 2", "release Drift", "wait 40");
 			Assert.Equal(new[] { "Early", "Early" }, Drifts(PlayerInfo));
-			Assert.DoesNotContain(game.output, l => l.StartsWith("[sound] play /SE01_DRIFT_"));
+			Assert.DoesNotContain(game.output, l => l.StartsWith("[sound] play /SE01_DRIFT_") && !l.Contains("_SKID_"));
 		}
 	}
 
@@ -137,6 +138,7 @@ public class RaceTests : IDisposable
 			game.Type("press Skip", "wait 6", "press Nitro", "release Nitro");
 			Assert.True(Player.isInUseNitro);
 			Assert.Equal(2, Player.nitroRemainingCount);
+			Assert.Contains("[sound] play /SE01_NITRO_ON_3D", game.output);
 			game.Type("wait 3", "press Nitro", "release Nitro");
 			Assert.Equal(1, Player.nitroRemainingCount);
 			Assert.Equal(2, PlayerInfo.nitroUseHistory.Count);
@@ -164,6 +166,7 @@ public class RaceTests : IDisposable
 			Assert.False(Race.playerWon);
 			Assert.False(GARRIREXRacing.instance.raceResultParameter.isWin);
 			Assert.Equal(Race.playerGoalTime, GARRIREXRacing.instance.raceResultParameter.goalTime);
+			Assert.Contains("[sound] play /JNG01_GOAL_LOSE", game.output);
 		}
 		using (var game = MissionRace()) {
 			game.Type(RocketNitroDrift);
