@@ -38,6 +38,9 @@ public static class HostProgram
 		case "wait":
 			Frames((int)Math.Ceiling(float.Parse(rest, CultureInfo.InvariantCulture) / FrameTime));
 			return true;
+		case "labels":
+			Scenes.PrintLabels();
+			return true;
 		case "click":
 			HostLoop.Click(rest);
 			break;

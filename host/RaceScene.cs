@@ -129,6 +129,90 @@ public static partial class Scenes
 		tutorial.AddComponent<UITutorialMessageListScript>().messageIDs = new[] { "100012001", "100012002", "100012003", "100012004" };
 		Wire(race, "tutorialMessage", tutorial.AddComponent<UITutorialMessageScript>());
 		Wire(race, "tutorialAutopilotMessage", Child(ui, "TutorialAutopilot", false));
+		Panels(ui, race);
 		return ui;
+	}
+
+	// a code-driven NGUI tween (disabled until played)
+	static void Tween<T>(GameObject go, float duration) where T : UITweener
+	{
+		var tween = go.AddComponent<T>();
+		tween.duration = duration;
+		tween.enabled = false;
+	}
+
+	// The panels UIPanelManagerScript switches: mainPanel (race time, tacho with the rocket-start lamp, nitro tank, checkpoint
+	// time gap, rocket-start banner, 3-2-1), startPanel, frontPanel/Result (Win/Lose panel and the result), tutorialPanel;
+	// the screen fade in front; the UIRoot and UI camera the rocket-start banner measures the screen with.
+	static void Panels(GameObject ui, RaceUIScript race)
+	{
+		ui.AddComponent<UIRoot>();
+		Child(ui, "Camera").AddComponent<Camera>();
+		var panels = Child(ui, "Panels");
+		var main = Child(panels, "mainPanel");
+		Child(panels, "startPanel");
+		Child(panels, "tutorialPanel");
+		var result = Child(Child(panels, "frontPanel"), "Result");
+		Wire(race, "panelManager", panels.AddComponent<UIPanelManagerScript>());
+
+		var time = Add<UIRaceTimeScript>(main, "RaceTime");
+		var timeBase = Child(time.gameObject, "Base");
+		Wire(time, "objectBase", timeBase);
+		Wire(time, "objectNumber", Sprites(timeBase, "Time", "Min1", "Sec10", "Sec1", "DN0", "DN00", "DN000"));
+		Wire(race, "raceTime", time);
+
+		var tacho = Add<UITachoMeterScript>(main, "TachoMeter");
+		var meter = Sprites(tacho.gameObject, "Meter", "Needle", "WarningLamp");
+		meter.transform.Find("WarningLamp").GetComponent<UISprite>().spriteName = "tacho_lamp";
+		Wire(tacho, "meterSetObj", meter);
+		Wire(tacho, "fadeOutDuration", 0.3f);
+		Wire(race, "tachoMeter", tacho);
+
+		var tank = Add<UINitroTankScript>(main, "NitroTank");
+		var nitros = new GameObject[3];
+		for (int i = 0; i < 3; i++) {
+			var sprite = Add<UISprite>(tank.gameObject, "Nitro" + (i + 1));
+			sprite.spriteName = "nitro_tank";
+			nitros[i] = sprite.gameObject;
+		}
+		Wire(tank, "objectsNitro", nitros);
+		Wire(race, "nitroTank", tank);
+
+		var check = Add<UICheckPointScript>(main, "CheckPoint");
+		var checkBase = Child(check.gameObject, "Panel");
+		Add<UISprite>(checkBase, "Background");
+		Tween<TweenAlpha>(checkBase, 0.25f);
+		Wire(check, "objectBase", checkBase);
+		Wire(check, "objectNumber", Sprites(checkBase, "TimeDiff", "Sign", "Sec10", "Sec1", "DN0", "DN00", "DN000"));
+		Wire(race, "checkPoint", check);
+
+		var rocket = Add<UIRocketStartScript>(main, "RocketStart");
+		rocket.gameObject.AddComponent<UIWidget>();
+		var banner = Add<UISprite>(rocket.gameObject, "Banner");
+		banner.spriteName = "rocket_start";
+		banner.gameObject.AddComponent<TweenPosition>().duration = 1.5f;
+		Wire(rocket, "spriteObject", banner.gameObject);
+		Wire(race, "rocketStart", rocket);
+
+		var start = Add<UIStartPanelScript>(main, "StartPanel");
+		var count = Child(start.gameObject, "Count", false);
+		count.AddComponent<UISprite>();
+		Wire(start, "objectSprite", count);
+		Wire(start, "spriteNames", new[] { "count_3", "count_2", "count_1", "count_go" });
+		Wire(race, "startPanel", start);
+
+		var goal = Add<UIGoalPanelScript>(result, "GoalPanel");
+		var goalSprite = Add<UISprite>(goal.gameObject, "Goal").gameObject;
+		Tween<TweenAlpha>(goalSprite, 1f);
+		Wire(goal, "objectSprite", goalSprite);
+		Wire(goal, "tweenController", goal.gameObject.AddComponent<UITweenerControlScript>());
+		Wire(goal, "spriteNames", new[] { "goal_win", "goal_lose" });
+		Wire(race, "goalPanel", goal);
+		ui.transform.Find("SpeedMeter").parent = main.transform;
+		ui.transform.Find("RaceResult").parent = result.transform;
+
+		var fade = Add<UIFadeRaceScript>(ui, "Fade");
+		Wire(fade, "objectPlane", new[] { Add<UISprite>(fade.gameObject, "Foreground").gameObject, Add<UISprite>(fade.gameObject, "BackStartGoal").gameObject });
+		Wire(race, "fadeRace", fade);
 	}
 }

@@ -167,4 +167,15 @@ public static partial class Scenes
 		if (go == null) { HostLoop.Print("[host] no button " + name); return; }
 		go.SendMessage("OnPress", pressed);
 	}
+
+	// typed `labels`: the text of each active NGUI label and the sprite each active NGUI sprite shows (digits, lamps), by object
+	public static void PrintLabels()
+	{
+		foreach (var widget in UnityEngine.Object.FindObjectsOfType<UIWidget>()) {
+			string text = widget is UILabel label ? label.text : (widget as UISprite)?.spriteName;
+			if (!widget.enabled || string.IsNullOrEmpty(text)) continue;
+			var parent = widget.transform.parent;
+			HostLoop.Print((widget is UILabel ? "[label] " : "[sprite] ") + (parent != null ? parent.name + "/" : "") + widget.name + ": " + text);
+		}
+	}
 }

@@ -174,6 +174,35 @@ public class RaceTests : IDisposable
 			Assert.True(Race.playerGoalTime < Race.enemyGoalTime);
 			Assert.True(Race.playerWon);
 			Assert.True(GARRIREXRacing.instance.raceResultParameter.isWin);
+			Assert.Contains("[sound] play /JNG01_GOAL_WIN", game.output);
+		}
+	}
+
+	[Fact]
+	public void CloseToTheRivalTheStagesGoalCameraTurnsOnItsSlowMotion()
+	{
+		using (var game = MissionRace()) {
+			game.Type(RocketNitroDrift);
+			Assert.Equal("Camera_goal", Race.mainCamera.name);
+			Assert.Contains("[sound] play /SE01_SLOW_MODE", game.output);
+			Assert.Equal(1f, Time.timeScale);
+		}
+	}
+
+	[Fact]
+	public void TypedLabelsShowTheRaceTimeNitroTankAndResult()
+	{
+		using (var game = MissionRace()) {
+			game.Type("press Skip", "wait 6");
+			game.output.Clear();
+			game.Type("labels", "press Nitro", "release Nitro", "wait 3", "labels");
+			Assert.Equal(3 + 2, game.output.Count(l => l.StartsWith("[sprite] NitroTank/")));
+			Assert.Equal(new[] { "[sprite] Time/Sec1: num1", "[sprite] Time/Sec1: num5" }, game.output.Where(l => l.StartsWith("[sprite] Time/Sec1:")));
+			game.Type("wait 40");
+			game.output.Clear();
+			game.Type("labels");
+			Assert.Contains("[label] resultPlayer/objectTime: 0'" + ((int)Race.playerGoalTime).ToString("00") + "''", game.Last("[label] resultPlayer/objectTime"));
+			Assert.DoesNotContain(game.output, l => l.StartsWith("[sprite] NitroTank/"));
 		}
 	}
 

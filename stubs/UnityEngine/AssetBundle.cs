@@ -1,7 +1,8 @@
 // Stand-in for Unity's UnityEngine.AssetBundle (not the engine). Bundles here are placeholders in this project's own plain format:
 // a JSON object {"mainAsset": "<name>", "assets": {"<name>": {"type": "TextAsset", "text": "..."}, "<other>": {"type": "GameObject"}}}.
 // A TextAsset holds the given text; a GameObject is a blank placeholder prefab named after the asset, with the optional
-// "tag" and blank "children": [{"name": ..., "tag": ...}] (model nodes the code looks up by tag) (not in the scene;
+// "tag" and blank "children": [{"name": ..., "tag": ..., "components": [<type name>, ...]}] (model nodes the code looks up by
+// tag, with the engine components it reads on them, e.g. a stage camera's "UnityEngine.Camera") (not in the scene;
 // Instantiate makes live copies). A file that is not such a JSON object is a bundle whose main asset is a TextAsset with the
 // file's text, named after the file.
 using System;

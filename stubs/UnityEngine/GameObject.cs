@@ -20,6 +20,7 @@ namespace UnityEngine
 		}
 
 		// A placeholder prefab (asset bundle / Resources): not part of the scene, never awake; Instantiate makes live copies.
+		// Its children: name, tag and the engine components ("components": full type names) the code looks up on them.
 		internal static GameObject Asset(string name, Newtonsoft.Json.Linq.JArray children = null)
 		{
 			var go = new GameObject(name) { isAsset = true };
@@ -27,6 +28,7 @@ namespace UnityEngine
 			if (children != null) foreach (var c in children) {
 				var child = Asset((string)c["name"]);
 				child.tag = (string)c["tag"] ?? "Untagged";
+				if (c["components"] is Newtonsoft.Json.Linq.JArray types) foreach (var t in types) child.AddComponent(Type.GetType((string)t, true));
 				child.transform.Attach(go.transform);
 			}
 			return go;
