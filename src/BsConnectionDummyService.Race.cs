@@ -44,8 +44,8 @@ public partial class BsConnectionDummyService
 			&& raceMission.stage_id == U.lastStoryMissionStage && raceMission.mission_id == U.lastStoryMissionMissionCount;
 	}
 
-	// レース結果: 勝てば経験値とコイン。経験値がたまればレベルアップしてガソリン満タン
-	AsyncRequestError EndRace(string id, bool isWin, out Dictionary<string, object> raw)
+	// レース結果: 勝てば経験値とコイン。経験値がたまればレベルアップしてガソリン満タン。ゴーストはコースごとに最後のものを覚える
+	AsyncRequestError EndRace(string id, bool isWin, string ghost, out Dictionary<string, object> raw)
 	{
 		raw = null;
 		if (raceMission == null || id != raceId)
@@ -54,6 +54,10 @@ public partial class BsConnectionDummyService
 		}
 		var mission = raceMission;
 		raceMission = null;
+		if (!string.IsNullOrEmpty(ghost))
+		{
+			U.ghosts[mission.course_id] = ghost;
+		}
 		var result = new R.RaceResult { is_win = isWin, use_gasoline = mission.use_gasoline, presents = new R.RaceResult.Presents[0] };
 		if (isWin)
 		{
@@ -127,7 +131,8 @@ public partial class BsConnectionDummyService
 		Answer(callback, new VsBattleSelect.Response { raw = new R.VsBattleSelect { winning_streak = U.winningStreak, opponents = opponents.ToArray() } }, Ok);
 	}
 
-	// api/<apiName>: parameters の user_id の相手 (VsBattleSelect の相手) と走る。準備はストーリーミッションと同じ
+	// api/<apiName>: parameters の user_id の相手 (VsBattleSelect の相手) と走る。準備はストーリーミッションと同じ。
+	// そのコースのゴーストがあれば相手はそれを再生する (なければ AI)
 	void IBsConnectionService.RaceReady(RaceReady.Request req, AsyncCallback<RaceReady.Response> callback)
 	{
 		var res = new RaceReady.Response();
@@ -144,6 +149,11 @@ public partial class BsConnectionDummyService
 		{
 			res.nextRaceParameter.story = null;
 			raceStory = false;
+			string ghost;
+			if (U.ghosts.TryGetValue(res.nextRaceParameter.stageId, out ghost))
+			{
+				res.nextRaceParameter.enemy.ghostData = ghost;
+			}
 		}
 		Answer(callback, res, Ok);
 	}
@@ -158,6 +168,6 @@ public partial class BsConnectionDummyService
 	void IBsConnectionService.RaceResult(RaceResult.Request req, AsyncCallback<RaceResult.Response> callback)
 	{
 		var res = new RaceResult.Response();
-		Answer(callback, res, EndRace(req.race_id, req.is_win, out res.raw));
+		Answer(callback, res, EndRace(req.race_id, req.is_win, req.ghost_data, out res.raw));
 	}
 }

@@ -338,7 +338,7 @@ public partial class BsConnectionDummyService : MonoBehaviour, IBsConnectionServ
 		var resCallback = new JalvoDex.Protocol.StoryMissionsResult.Response();
 		if (callback != null)
 		{
-			Answer(callback, resCallback, EndRace(req.race_id, req.is_win, out resCallback.raw));
+			Answer(callback, resCallback, EndRace(req.race_id, req.is_win, req.ghost_data, out resCallback.raw));
 		}
 	}
 

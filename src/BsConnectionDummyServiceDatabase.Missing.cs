@@ -129,6 +129,7 @@ public partial class BsConnectionDummyServiceDatabase
 		public string teamText;
 		public int[] teamThemeIds;
 		public int winningStreak;
+		public Dictionary<int, string> ghosts = new Dictionary<int, string>();	// コース id ごとに最後に送られたゴーストデータ
 		public DateTime gasolineAt;
 		public string videoAdsDate;
 		public int videoAdsCount;

@@ -19,6 +19,9 @@ public class RaceTests : IDisposable
 		"page OnUserRegist {\"nickname\":\"VGFybw==\"}", "page OnWaitUserRegist", "wait 3", "page OnStartAvatarRegist {\"select_avatar_id\":2}",
 		"page OnStartCarRegist {\"select_car_id\":54}" };
 	static string Mission(int mission) { return "page OnStoryMissionReady {\"world_id\":1,\"stage_id\":1,\"mission_id\":" + mission + "}"; }
+	// a VS (generic) race against the NPC of mission 0, on the same course
+	const string VsRace = "page OnRaceGenericReady {\"nextScene\":\"Battle\",\"api_ready\":\"vs_battles/ready\",\"api_start\":\"vs_battles/start\","
+		+ "\"api_result\":\"vs_battles/result\",\"param\":{\"user_id\":\"npc-1-1-0\"}}";
 
 	// no input but Skip (which starts the countdown)
 	static readonly string[] Plain = { "press Skip", "wait 40" };
@@ -27,8 +30,8 @@ public class RaceTests : IDisposable
 		"wait 3", "press Nitro", "release Nitro", "wait 3", "press Drift", "wait 2.3", "release Drift", "wait 40" };
 
 	// A registered player past the tutorial (its race reported to the server), restarted, on the main page; the story
-	// mission's race loaded and waiting for Skip.
-	Game MissionRace(int mission = 0)
+	// mission's race (or the `ready` page event's race) loaded and waiting for Skip.
+	Game MissionRace(int mission = 0, string ready = null)
 	{
 		keptSave = Path.Combine(Path.GetTempPath(), "garrirex-race-" + Guid.NewGuid().ToString("N"));
 		using (new Game(save: keptSave).Type(RegisterWithCar)) {
@@ -39,7 +42,7 @@ public class RaceTests : IDisposable
 			bs.StoryMissionsStart(new JalvoDex.Protocol.StoryMissionsStart.Request { raceId = raceId }, (res, err) => { });
 			bs.StoryMissionsResult(new JalvoDex.Protocol.StoryMissionsResult.Request { race_id = raceId, is_win = true }, (res, err) => { });
 		}
-		return new Game(save: keptSave).Type("frames 20", "page OnGameStart", "page OnStartMainPage", Mission(mission), "wait 3");
+		return new Game(save: keptSave).Type("frames 20", "page OnGameStart", "page OnStartMainPage", ready ?? Mission(mission), "wait 3");
 	}
 
 	static RaceDatabase Race { get { return RaceDatabase.instance; } }
@@ -244,6 +247,26 @@ public class RaceTests : IDisposable
 			Assert.Equal(new[] { "Good", "Good" }, Drifts(EnemyInfo));
 			Assert.InRange(Race.enemyGoalTime, recorded - 0.2f, recorded + 0.2f);
 			Assert.False(Race.playerWon);
+		}
+	}
+
+	[Fact]
+	public void AGenericRaceReplaysTheLastGhostTheDummyKeptForItsCourse()
+	{
+		using (var game = MissionRace(ready: VsRace)) {
+			Assert.NotNull(Race.enemyCar.GetComponent<CarMoveAI>());
+			game.Type(RocketNitroDrift);
+			ResultPage(game);
+			game.Type("page OnEndResult {\"nextScene\":\"Battle\"}", VsRace, "wait 3");
+			Assert.NotNull(Race.enemyCar.GetComponent<CarMoveGhostAI>());
+			game.Type(Plain);
+			Assert.True(EnemyInfo.rocketStartResult);
+			Assert.Equal(2, EnemyInfo.nitroUseHistory.Count);
+			Assert.Equal(new[] { "Good", "Good" }, Drifts(EnemyInfo));
+			// a story mission on the same course keeps its AI rival
+			ResultPage(game);
+			game.Type("page OnEndResult {\"nextScene\":\"Battle\"}", Mission(0), "wait 3");
+			Assert.NotNull(Race.enemyCar.GetComponent<CarMoveAI>());
 		}
 	}
 
