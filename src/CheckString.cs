@@ -6,7 +6,11 @@ public static class CheckString
 {
 	public static string DecodeBase64(string base64)
 	{
-		return Encoding.UTF8.GetString(Convert.FromBase64String(base64));
+		try {
+			return Encoding.UTF8.GetString(Convert.FromBase64String(base64));
+		} catch (FormatException) {
+			return null;	// base64 でない
+		}
 	}
 
 	public static string EncodeBase64(string text)

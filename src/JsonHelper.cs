@@ -39,6 +39,7 @@ public static class JsonHelper
 			deserializeSettings.Converters.Add(new JsonColrConverter());
 			deserializeSettings.NullValueHandling = NullValueHandling.Include;
 			deserializeSettings.ReferenceLoopHandling = ReferenceLoopHandling.Ignore;
+			deserializeSettings.DateParseHandling = DateParseHandling.None;
 		}
 		return JsonConvert.DeserializeObject<T>(json, deserializeSettings);
 	}

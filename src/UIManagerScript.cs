@@ -40,7 +40,12 @@ public class UIManagerScript : MonoBehaviour
 			Debug.Log("no handler for " + eventId);
 			return;
 		}
-		h(string.IsNullOrEmpty(json) ? null : JsonHelper.Deserialize<IDictionary<string, object>>(json));
+		// Unity と同じく、メッセージ処理の例外はログに出してゲームを続ける
+		try {
+			h(string.IsNullOrEmpty(json) ? null : JsonHelper.Deserialize<IDictionary<string, object>>(json));
+		} catch (Exception e) {
+			Debug.LogException(e);
+		}
 	}
 
 }

@@ -63,6 +63,18 @@ public class WebViewTests
 		}
 	}
 
+	// A page event whose JSON is broken or whose handler throws is logged (as Unity logs a message's exception) and the
+	// next event is answered.
+	[Fact]
+	public void APageEventThatThrowsIsLoggedAndTheNextIsAnswered()
+	{
+		using (var game = new Game()) {
+			game.Type("frames 20", "page OnGetVersion {broken", "page OnOpenBrowser {\"url\":\"help/index.html\"}", "page OnGetVersion");
+			Assert.Equal(2, game.output.Count(l => l.StartsWith("[error] Newtonsoft.Json.JsonReaderException") || l.StartsWith("[error] System.UriFormatException")));
+			Assert.Equal("[js] PageTransition.Next(\"" + GARRIREXRacingBuildInfomation.bundleVersion + "\");", game.Last("[js]"));
+		}
+	}
+
 	// UIManagerScript and UIWebViewScript are kept over scene loads and made anew after a reset (a new game): the
 	// title's handler is registered once each time.
 	[Fact]
