@@ -16,6 +16,7 @@ public partial class BsConnectionDummyService
 		raceStarted = false;
 		raceStory = true;
 		next.story = new GARRIREXRacing.NextRaceParameter.Story { isTutorial = tutorial, bossFlag = mission.boss_flag };
+		next.scenarioId = mission.scenario_id;
 		next.player.name = U.name;
 		next.player.level = U.level;
 		var avatar = Array.Find(db.masterAvatars, a => a.avatar_id == U.avatarId);

@@ -93,6 +93,11 @@ public partial class BsConnectionDummyServiceDatabase
 		public ObjectRecord[] sns_rewards;
 	}
 
+	public partial class StoryMissionMissionRecord
+	{
+		public string scenario_id;	// ストーリー (story/<id>_s|_w|_l.json)、なければ null
+	}
+
 	public partial class CarRecord
 	{
 		public int sale_price;

@@ -276,7 +276,7 @@ public partial class BsConnectionDummyServiceDatabase : MonoBehaviour
 	/// <summary>
 	/// ストーリーモードミッションテーブル
 	/// </summary>
-	public class StoryMissionMissionRecord
+	public partial class StoryMissionMissionRecord
 	{
 		public class Key : IEqualityComparer<Key>
 		{

@@ -105,7 +105,7 @@ public class OutGame1Tests : System.IDisposable
 	public void TutorialRaceReadyLoadsTheRaceWithTheChosenCar()
 	{
 		using (var game = WithCar()) {
-			game.Type("page OnTutorialRaceReady");
+			game.Type("page OnTutorialRaceReady", "page OnStorySceneEnd");
 			Assert.Equal("[scene] Race", game.Last("[scene]"));
 			var next = GARRIREXRacing.instance.nextRaceParameter;
 			Assert.Equal(54, next.player.car.id);
@@ -134,7 +134,9 @@ public class OutGame1Tests : System.IDisposable
 		using (var game = new Game()) {
 			game.Type("frames 20", "page OnGameStart", "click Accept", "page OnTutorialStart {\"nextScene\":\"Tutorial\"}",
 				"page OnUserRegist {\"nickname\":\"QUJDREVGR0hJSks=\"}", "click OK",      // "ABCDEFGHIJK": 11 characters
-				"page OnUserRegist {\"nickname\":\"bmd3b3Jk\"}", "wait 3", "click OK");   // "ngword"
+				"page OnUserRegist {\"nickname\":\"bmd3b3Jk\"}", "wait 3", "click OK",    // "ngword"
+				"page OnUserRegist {\"nickname\":\"Taro!\"}", "click OK");                 // not base64: no name
+			Assert.Equal(1, game.output.Count(l => l.StartsWith("[dialog " + (20000 + (int)WebViewErrorCode.UserRegistNicknameLengthZero) + "]")));
 			Assert.Equal(1, game.output.Count(l => l.StartsWith("[dialog " + (20000 + (int)WebViewErrorCode.UserRegistNicknameLengthOver) + "]")));
 			Assert.Equal(1, game.output.Count(l => l.StartsWith("[dialog " + (20000 + (int)WebViewErrorCode.UserRegistNicknameNGWord) + "]")));
 			Assert.Equal("[js] PageTransition.Error();", game.Last("[js]"));
@@ -169,6 +171,72 @@ public class OutGame1Tests : System.IDisposable
 			Assert.Equal("[js] PageTransition.Next({\"story\":\"_s.json\",\"playername\":\"Taro\"});", game.Last("[js] PageTransition"));
 			game.Type("page OnStorySceneEnd");
 			Assert.Equal("[scene] Race", game.Last("[scene]"));
+		}
+	}
+
+	// The story's file is looked for on a .NET thread (real time): frames run until the story page is loaded the n-th time,
+	// then the page starts the story and the story's name is returned.
+	static string Story(Game game, int n)
+	{
+		for (int i = 0; i < 1000 && game.output.Count(l => l.EndsWith("/story-scene.html")) < n; i++) {
+			System.Threading.Thread.Sleep(5);
+			game.Type("frames 1");
+		}
+		game.Type("page OnStorySceneStart");
+		return game.Last("[js] PageTransition.Next(");
+	}
+
+	static string StoryJs(string file) { return "[js] PageTransition.Next({\"story\":\"" + file + "\",\"playername\":\"Taro\"});"; }
+
+	// The race with no input but Skip, the result page, and its end.
+	static readonly string[] RaceToResultEnd = { "wait 3", "press Skip", "wait 70", "press Return", "wait 3", "page OnStartResult", "page OnEndResult" };
+
+	// The tutorial mission's scenario: its story before the race, its story after the result, and that story's end ends the tutorial.
+	[Fact]
+	public void TheTutorialRaceHasItsStoriesAndTheLastEndsTheTutorial()
+	{
+		using (var game = WithCar()) {
+			game.Type("page OnTutorialRaceReady");
+			Assert.Equal(StoryJs("tutorial_s.json"), Story(game, 1));
+			game.Type("page OnStorySceneEnd");
+			Assert.Equal("[scene] Race", game.Last("[scene]"));
+			game.Type(RaceToResultEnd);
+			Assert.Equal(StoryJs("tutorial_w.json"), Story(game, 2));	// won in this run
+			Assert.Equal(30, Db.user.tutorialPhase);
+			game.Type("page OnStorySceneEnd");
+			Assert.Equal(1000, Db.user.tutorialPhase);
+			Assert.Contains("[advertise] finish tutorial (not sent)", game.output);
+			Assert.EndsWith("/mainpage.html", game.Last("[webview] load"));
+		}
+	}
+
+	// World 1, stage 1, mission 1 has a scenario whose story files the page checks for before and after the race.
+	[Fact]
+	public void AStoryMissionWithAScenarioShowsItsStoriesBeforeAndAfterTheRace()
+	{
+		using (var game = AtMainPage()) {
+			game.Type("page OnStoryMissionReady {\"world_id\":1,\"stage_id\":1,\"mission_id\":1}");
+			Assert.Equal(StoryJs("w1s1m1_s.json"), Story(game, 1));
+			game.Type("page OnStorySceneEnd");
+			Assert.Equal("[scene] Race", game.Last("[scene]"));
+			game.Type(RaceToResultEnd);
+			Assert.Equal(StoryJs("w1s1m1_l.json"), Story(game, 2));
+			game.Type("page OnStorySceneEnd");
+			Assert.EndsWith("/mainpage.html", game.Last("[webview] load"));
+		}
+	}
+
+	// The page's event-boss times come in the server's format (yyyy-MM-ddTHH:mm:ssZ) and stay strings until the
+	// notification service reads them.
+	[Fact]
+	public void EventBossTimesInTheServersFormatScheduleTheirNotifications()
+	{
+		using (var game = AtMainPage()) {
+			var t = System.DateTime.UtcNow.AddDays(1);
+			game.Type("page OnReceiveEventEnemyLeaveTime {\"message\":\"leaving\",\"message2\":\"closing\",\"leave_time\":\"" + t.ToString("yyyy-MM-ddTHH:mm:ssZ") +
+				"\",\"end_time\":\"" + t.AddHours(1).ToString("yyyy-MM-ddTHH:mm:ssZ") + "\",\"offset_seconds\":3600,\"offset_seconds2\":600}");
+			Assert.Contains(game.output, l => l.StartsWith("[notification] in ") && l.EndsWith(": leaving (id 4)"));
+			Assert.Contains(game.output, l => l.StartsWith("[notification] in ") && l.EndsWith(": closing (id 5)"));
 		}
 	}
 

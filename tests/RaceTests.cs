@@ -250,7 +250,7 @@ public class RaceTests : IDisposable
 	{
 		using (var game = new Game()) {
 			game.Type(RegisterWithCar);
-			game.Type("page OnTutorialRaceReady", "wait 3", "press Skip");
+			game.Type("page OnTutorialRaceReady", "page OnStorySceneEnd", "wait 3", "press Skip");
 			Assert.Equal("GOの直前にアクセルでロケットスタート！", Message());
 			Until(game, () => Message() == "ハンドルを押してドリフト！");
 			Assert.True(Race.raceStarted);
