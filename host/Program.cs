@@ -13,6 +13,7 @@ public static class HostProgram
 	{
 		Settings.Apply(Settings.FindRepoRoot());
 		HostLoop.sceneBuilder = Scenes.Build;
+		HostLoop.quit = () => Environment.Exit(0);
 		UnityEngine.SceneManagement.SceneManager.LoadScene(args.Length > 0 ? args[0] : "Boot");
 		Frames(2);
 		string line;

@@ -314,8 +314,10 @@ public class OptionTests : IDisposable
 			game.Type("page OnApplicationQuit", "click Cancel");
 			Assert.Equal("[dialog ] アプリを終了しますか？ (buttons: OK, Cancel)", game.Last("[dialog"));
 			Assert.DoesNotContain("[quit]", game.output);
+			bool quit = false;
+			HostLoop.quit = () => quit = true;
 			game.Type("page OnApplicationQuit", "click OK");
-			Assert.Contains("[quit]", game.output);
+			Assert.True(quit);
 			game.Type("page OnReturnTitle", "click OK");
 			Assert.Equal("[dialog ] タイトルに戻りますか？ (buttons: OK, Cancel)", game.Last("[dialog"));
 			Assert.EndsWith("/title.html", game.Last("[webview]"));

@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine.Application (not the engine): platform and language as settings, real folders, OpenURL/Quit printed.
+// Stand-in for Unity's UnityEngine.Application (not the engine): platform and language as settings, real folders, OpenURL/Quit printed, Quit ends the host.
 using System;
 using System.IO;
 
@@ -32,7 +32,7 @@ namespace UnityEngine
 		public static string temporaryCachePath { get { return Path.Combine(Path.GetTempPath(), "garrirex-cache"); } }
 
 		public static void OpenURL(string url) { HostLoop.Print("[openurl] " + url); }
-		public static void Quit() { HostLoop.Print("[quit]"); }
+		public static void Quit() { HostLoop.Print("[quit]"); if (HostLoop.quit != null) HostLoop.quit(); }
 
 		// Nothing is rendered, so there is no screen to capture.
 		public static void CaptureScreenshot(string filename, int superSize = 0) { }

@@ -11,6 +11,8 @@ namespace UnityEngine
 	{
 		public static Action<string> output = Console.WriteLine;
 		public static Action<string> sceneBuilder;
+		// Application.Quit: the host ends the process here (as a device ends the app); tests run in-process and leave it unset
+		public static Action quit;
 		internal static readonly List<GameObject> objects = new List<GameObject>();
 		internal static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
 		internal static readonly List<MonoBehaviour> starts = new List<MonoBehaviour>();
@@ -79,6 +81,7 @@ namespace UnityEngine
 			}
 			objects.Clear(); behaviours.Clear(); starts.Clear(); routines.Clear(); destroys.Clear(); clicks.Clear();
 			pendingScene = null;
+			quit = null;
 			GUI.labelFrame = -1;
 			Resources.cache.Clear();
 			PlayerPrefs.prefs = null;
