@@ -167,6 +167,8 @@ public partial class BsConnectionDummyService
 	void FillCar(Car car, Db.CarRecord rec)
 	{
 		JsonConvert.PopulateObject(JsonHelper.Serialize(rec), car.common);
+		Db.MakerRecord maker;
+		if (db.masterMakerTable.TryGetValue(rec.mst_maker_id, out maker)) car.common.maker_sort_no = maker.sort_no;
 		var recs = new List<Db.CarRecord> { rec };
 		var lowCars = db.masterCarLowRarityDressUpTable[rec.id];
 		if (lowCars != null)

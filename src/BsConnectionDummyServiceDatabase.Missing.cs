@@ -98,6 +98,11 @@ public partial class BsConnectionDummyServiceDatabase
 		public string scenario_id;	// ストーリー (story/<id>_s|_w|_l.json)、なければ null
 	}
 
+	public partial class MakerRecord
+	{
+		public int sort_no;
+	}
+
 	public partial class CarRecord
 	{
 		public int sale_price;

@@ -161,7 +161,7 @@ public partial class BsConnectionDummyServiceDatabase : MonoBehaviour
 	/// メーカーテーブル
 	/// </summary>
 	[Serializable]
-	public class MakerRecord
+	public partial class MakerRecord
 	{
 		public int id;
 		public string maker_name_id;

@@ -69,6 +69,18 @@ public class GarageTests
 		}
 	}
 
+	// A maker sort lists each maker's cars together, in the makers' order (their sort_no in the master data).
+	[Fact]
+	public void AMakerSortListsEachMakersCarsTogether()
+	{
+		using (var game = LoggedIn()) {
+			game.Type("page OnGarageCarSelectList {\"sort\":\"Maker\",\"order\":\"Ascending\"}");
+			var makers = Next(game)["cars"].Select(c => (int)c["maker_id"]).ToArray();
+			Assert.Equal(3, makers.Distinct().Count());
+			Assert.Equal(makers.OrderBy(m => m), makers);
+		}
+	}
+
 	[Fact]
 	public void BattleCarListHoldsFavouritesAndMyCar()
 	{
