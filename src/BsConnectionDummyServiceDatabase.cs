@@ -161,7 +161,7 @@ public partial class BsConnectionDummyServiceDatabase : MonoBehaviour
 	/// メーカーテーブル
 	/// </summary>
 	[Serializable]
-	public class MakerRecord
+	public partial class MakerRecord
 	{
 		public int id;
 		public string maker_name_id;
@@ -276,7 +276,7 @@ public partial class BsConnectionDummyServiceDatabase : MonoBehaviour
 	/// <summary>
 	/// ストーリーモードミッションテーブル
 	/// </summary>
-	public class StoryMissionMissionRecord
+	public partial class StoryMissionMissionRecord
 	{
 		public class Key : IEqualityComparer<Key>
 		{
