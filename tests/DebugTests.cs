@@ -219,6 +219,25 @@ public class DebugTests : IDisposable
 		}
 	}
 
+	static string FrontWheel(GarageManager garage)
+	{
+		return garage.getNormalCar().GetComponentsInChildren<Transform>().First(t => t.gameObject.tag == "CarParts_SusFrontL").GetChild(0).name;
+	}
+
+	[Fact]
+	public void TestGarageWheelPickerStepsThroughTheMasterWheelsAndChangesTheCarsWheel()
+	{
+		using (var game = new Game("TestGarage")) {
+			game.Type("wait 1", "click ＞", "click ＞");
+			Assert.Equal("[label] 2/3", game.Last("[label] 2/"));
+			game.Type("click Load", "wait 1");
+			var garage = UnityEngine.Object.FindObjectOfType<GarageManager>();
+			Assert.StartsWith("Wheel001002", FrontWheel(garage));
+			game.Type("click ドレスアップ", "click ＞", "wait 1");
+			Assert.StartsWith("Wheel001003", FrontWheel(garage));
+		}
+	}
+
 	[Fact]
 	public void NetworkTestWalksItsWholeScenarioAgainstTheDummy()
 	{

@@ -143,14 +143,14 @@ public class GarageTests
 		using (var game = LoggedIn()) {
 			game.Type("page OnGarageSelectCar {\"have_id\":14}", "page OnCarDressUp");
 			Assert.Equal(40401, (int)Next(game)["dress_up_car_id"]);
-			game.Type("page OnDressUpTabSelected {\"type\":\"Wheel\"}", "page OnWheelSelected {\"id\":2}", "page OnNeonSelected {\"id\":1}",
+			game.Type("page OnDressUpTabSelected {\"type\":\"Wheel\"}", "page OnWheelSelected {\"id\":1002}", "page OnNeonSelected {\"id\":1}",
 				"page OnStickerRemoved {\"remove\":true}", "page OnDisplayVehicleHeight {\"level\":2}",
 				"page OnWingAeroSelected {\"dress_up_car_id\":40401,\"color_index\":3,\"wing_aero_index\":1,\"remove_sticker\":false,\"camera_type\":\"Aero\"}",
 				"page OnSendAlignment {\"height\":2,\"front_offset\":1,\"front_camber\":2,\"rear_offset\":0,\"rear_camber\":1}");
 			var garage = Object.FindObjectOfType<GarageManager>();
 			Assert.Equal(GarageCameraController.CameraMode.Aero, garage.cameraMode);
 			var sus = garage.getNormalCar().GetComponentsInChildren<Transform>().First(t => t.gameObject.tag == "CarParts_SusFrontL");
-			Assert.StartsWith("Wheel000002", sus.GetChild(0).name);
+			Assert.StartsWith("Wheel001002", sus.GetChild(0).name);
 			Assert.True(garage.carWheels.align.shakou > 0);
 			game.Type("page OnMoveDressUp", "page OnCarDressUp");
 			var info = Next(game);
@@ -159,7 +159,7 @@ public class GarageTests
 			Assert.Equal(1, (int)info["wing_aero_index"]);
 			Assert.Equal(2, (int)info["vehicle_height_level"]);
 			Assert.Equal(1, (int)info["rear_camber_angle_level"]);
-			Assert.True((bool)info["wheels"].Single(w => (int)w["id"] == 2)["is_set"]);
+			Assert.True((bool)info["wheels"].Single(w => (int)w["id"] == 1002)["is_set"]);
 		}
 	}
 
