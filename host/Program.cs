@@ -41,6 +41,14 @@ public static class HostProgram
 		case "click":
 			HostLoop.Click(rest);
 			break;
+		case "type":
+		case "slide": {
+			string[] p = rest.Split(new[] { ' ' }, 2);
+			string value = p.Length > 1 ? p[1] : "";
+			if (!int.TryParse(p[0], out int n) || (cmd == "slide" && !float.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out _))) goto default;
+			HostLoop.Input(cmd, n, value);
+			break;
+		}
 		case "page": {
 			int j = rest.IndexOf(' ');
 			string id = j < 0 ? rest : rest.Substring(0, j);

@@ -219,6 +219,24 @@ public class DebugTests : IDisposable
 		}
 	}
 
+	[Fact]
+	public void TestGarageLoadsATypedCarIdAndTakesTheSecondPlusAndASlider()
+	{
+		using (var game = new Game("TestGarage")) {
+			game.Type("wait 1", "type 1 30101", "click Load", "wait 1");
+			Assert.Contains("[label] Car=30101", game.output);
+			var wheels = UnityEngine.Object.FindObjectOfType<GarageManager>().carWheels;
+			// the second "+" is the front wheel offset's, the first the vehicle height's
+			game.Type("click ドレスアップ", "click +#2");
+			Assert.True(wheels.align.offsetF > 0f);
+			Assert.Equal(0f, wheels.align.shakou);
+			// slider 1 turns the steering, slider 2 is the front camber
+			game.Type("click 戻る", "click 調整テスト", "slide 2 30");
+			Assert.Equal(30f, wheels.align.camberF);
+			Assert.Equal("[label] 30.00 度", game.Last("[label] 30"));
+		}
+	}
+
 	static string FrontWheel(GarageManager garage)
 	{
 		return garage.getNormalCar().GetComponentsInChildren<Transform>().First(t => t.gameObject.tag == "CarParts_SusFrontL").GetChild(0).name;

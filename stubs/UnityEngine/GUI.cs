@@ -1,5 +1,10 @@
 // Stand-in for Unity's immediate-mode GUI (not the engine): nothing is drawn; a button or toggle is clicked when the host
-// has queued a click on its text (HostLoop.Click), and only while GUI.enabled; the labels drawn right after a click are printed.
+// has queued a click on its text (HostLoop.Click; "text#n": the n-th control with that text in the OnGUI pass), a text
+// field or slider takes the value the host queued for the n-th one drawn in the pass (HostLoop.Input), all only while
+// GUI.enabled; the labels drawn right after a click or input are printed.
+using System.Collections.Generic;
+using System.Globalization;
+
 namespace UnityEngine
 {
 	public class GUIStyle
@@ -44,9 +49,28 @@ namespace UnityEngine
 		internal static int labelFrame = -1;
 		internal static bool Clicked(string text)
 		{
-			if (!enabled || !HostLoop.TakeClick(text)) return false;
+			int n = Drawn("click " + text.Trim());
+			if (!enabled || !HostLoop.TakeClick(text, n)) return false;
 			labelFrame = Time.frameCount + 1;
 			return true;
+		}
+
+		// the value the host queued for this text field ("type") or slider ("slide"), or null
+		internal static string Input(string control)
+		{
+			int n = Drawn(control);
+			string value = enabled ? HostLoop.TakeInput(control, n) : null;
+			if (value != null) labelFrame = Time.frameCount + 1;
+			return value;
+		}
+
+		// controls drawn so far in this frame's OnGUI pass, by kind (and text)
+		static readonly Dictionary<string, int> drawn = new Dictionary<string, int>();
+		internal static void NewPass() { drawn.Clear(); }
+		static int Drawn(string key)
+		{
+			drawn.TryGetValue(key, out int n);
+			return drawn[key] = n + 1;
 		}
 	}
 
@@ -57,9 +81,17 @@ namespace UnityEngine
 		public static bool Button(string text, GUIStyle style, params GUILayoutOption[] options) { return GUI.Clicked(text); }
 		public static bool Toggle(bool value, string text, params GUILayoutOption[] options) { return GUI.Clicked(text) ? !value : value; }
 		public static bool Toggle(bool value, string text, GUIStyle style, params GUILayoutOption[] options) { return Toggle(value, text); }
-		public static string TextField(string text, params GUILayoutOption[] options) { return text; }
-		public static string TextField(string text, int maxLength, params GUILayoutOption[] options) { return text; }
-		public static float HorizontalSlider(float value, float leftValue, float rightValue, params GUILayoutOption[] options) { return value; }
+		public static string TextField(string text, params GUILayoutOption[] options) { return GUI.Input("type") ?? text; }
+		public static string TextField(string text, int maxLength, params GUILayoutOption[] options)
+		{
+			string typed = GUI.Input("type");
+			return typed == null ? text : typed.Length > maxLength ? typed.Substring(0, maxLength) : typed;
+		}
+		public static float HorizontalSlider(float value, float leftValue, float rightValue, params GUILayoutOption[] options)
+		{
+			string set = GUI.Input("slide");
+			return set == null ? value : Mathf.Clamp(float.Parse(set, CultureInfo.InvariantCulture), Mathf.Min(leftValue, rightValue), Mathf.Max(leftValue, rightValue));
+		}
 
 		public static int SelectionGrid(int selected, string[] texts, int xCount, GUIStyle style, params GUILayoutOption[] options)
 		{

@@ -17,6 +17,7 @@ namespace UnityEngine
 		internal static readonly List<Coroutine> routines = new List<Coroutine>();
 		static readonly List<KeyValuePair<Object, float>> destroys = new List<KeyValuePair<Object, float>>();
 		static readonly List<string> clicks = new List<string>();
+		static readonly Dictionary<string, string> inputs = new Dictionary<string, string>();
 		internal static string pendingScene;
 
 		public static void Print(string line) { output(line); }
@@ -26,9 +27,22 @@ namespace UnityEngine
 
 		public static void Click(string label) { clicks.Add(label.Trim()); }
 
-		public static bool TakeClick(string label)
+		// "label" is taken by the first enabled control with that text, "label#n" only by the n-th drawn in the OnGUI pass
+		public static bool TakeClick(string label, int n = 1)
 		{
-			return clicks.Remove(label.Trim());
+			label = label.Trim();
+			return clicks.Remove(label) || clicks.Remove(label + "#" + n);
+		}
+
+		// control "type" (text field) or "slide" (slider): the n-th drawn in an OnGUI pass takes the value
+		public static void Input(string control, int n, string value) { inputs[control + "#" + n] = value; }
+
+		internal static string TakeInput(string control, int n)
+		{
+			string key = control + "#" + n;
+			if (!inputs.TryGetValue(key, out var value)) return null;
+			inputs.Remove(key);
+			return value;
 		}
 
 		public static void RunFrame(float deltaTime)
@@ -54,6 +68,7 @@ namespace UnityEngine
 			}
 			routines.RemoveAll(c => c.done);
 			Each("LateUpdate");
+			GUI.NewPass();
 			Each("OnGUI");
 			foreach (var d in destroys.ToArray()) {
 				if (d.Value <= Time.time) {
@@ -77,7 +92,7 @@ namespace UnityEngine
 			foreach (var go in objects.ToArray()) {
 				if (go.transform.parent == null) Destroy(go);
 			}
-			objects.Clear(); behaviours.Clear(); starts.Clear(); routines.Clear(); destroys.Clear(); clicks.Clear();
+			objects.Clear(); behaviours.Clear(); starts.Clear(); routines.Clear(); destroys.Clear(); clicks.Clear(); inputs.Clear();
 			pendingScene = null;
 			GUI.labelFrame = -1;
 			Resources.cache.Clear();
