@@ -13,6 +13,8 @@ public static class HostProgram
 	{
 		Settings.Apply(Settings.FindRepoRoot());
 		HostLoop.sceneBuilder = Scenes.Build;
+		// a second argument: the network test scene's inspector mode (GUI or TEST)
+		if (args.Length > 1) Scenes.NetworkTestMode = (ValvanorNetworkTest.Mode)Enum.Parse(typeof(ValvanorNetworkTest.Mode), args[1], true);
 		UnityEngine.SceneManagement.SceneManager.LoadScene(args.Length > 0 ? args[0] : "Boot");
 		Frames(2);
 		string line;
