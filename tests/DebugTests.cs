@@ -291,8 +291,8 @@ public class DebugTests : IDisposable
 		}
 	}
 
-	// The marathon repeats ready + result (won) without story_missions/start, which the dummy refuses for a race not started:
-	// the ready is taken (its gasoline spent), the result refused, and the marathon stops with the story where it was.
+	// The marathon repeats ready + result (won) without story_missions/start; the dummy accepts such a result, as the first
+	// commit's did: each mission readied is won (its coins paid), until a ready names a mission the server doesn't know.
 	[Fact]
 	public void StoryMissionMarathonWinsEachMissionUntilTheServerKnowsNoMore()
 	{
