@@ -23,6 +23,7 @@ public static class Settings
 		Application.streamingAssetsPath = assets;
 		Application.persistentDataPath = saveFolder ?? Path.Combine(root, "host", "save");
 		Directory.CreateDirectory(Application.persistentDataPath);
+		Application.temporaryCachePath = Path.Combine(Application.persistentDataPath, "cache");
 		string local = "file://" + assets + "/";
 		GARRIREXRacingServerPath.assetBundleBase = local + "AssetBundleServer/";
 		GARRIREXRacingServerPath.webViewBase = local + "WebView/";

@@ -97,13 +97,14 @@ public class DebugTests : IDisposable
 	}
 
 	[Fact]
-	public void CacheInfoShowsTheCacheAndCacheClearEmptiesIt()
+	public void CacheInfoShowsTheBundlesOfAnEarlierRunAndCacheClearEmptiesIt()
 	{
-		string bundle = "file://" + Path.Combine(Application.streamingAssetsPath, "AssetBundleServer", GARRIREXRacingServerPath.assetBundleSubDir, "Garage000001.unity3d");
-		using (var game = new Game("DebugMenu", setup: () => Assert.True(WWW.LoadFromCacheOrDownload(bundle, 1, 0).isDone))) {
+		// a first run: the title downloads its bundles into the cache
+		using (var game = new Game(save: keptSave, frames: 30)) { }
+		using (var game = new Game("DebugMenu", save: keptSave)) {
 			game.Type("click キャッシュ情報確認");
-			Assert.Contains("[label]     SpaceOccupied:" + Caching.spaceOccupied, game.output);
-			Assert.NotEqual(0, Caching.spaceOccupied);
+			Assert.Contains("[label]     Path:" + Path.Combine(keptSave, "cache"), game.output);
+			Assert.NotEqual("[label]     SpaceOccupied:0", game.Last("[label]     SpaceOccupied:"));
 			game.Type("click CacheClear");
 			Assert.Equal("[label]     SpaceOccupied:0", game.Last("[label]     SpaceOccupied:"));
 			Assert.Equal("[label]     CleanResult:True", game.Last("[label]     CleanResult:"));
@@ -156,11 +157,13 @@ public class DebugTests : IDisposable
 	}
 
 	[Fact]
-	public void SendLocalNotificationSchedulesItInAMinute()
+	public void SendLocalNotificationSchedulesItInAMinuteAndRemoveCancelsIt()
 	{
 		using (var game = new Game("DebugMenu")) {
 			game.Type("click Register remote notification", "click Send local notification(1min)");
 			Assert.Equal("[notification] in 60 s: local notification test: test test test test test test! (id 0)", game.Last("[notification]"));
+			game.Type("click Remove all local notification");
+			Assert.Equal("[notification] cancel local (id 0)", game.Last("[notification]"));
 		}
 	}
 
@@ -183,6 +186,7 @@ public class DebugTests : IDisposable
 			using (var game = new Game("DebugMenu")) {
 				game.Type("click 0.75x");
 				Assert.Equal("[label] Resolution Ratio:0.75", game.Last("[label] Resolution"));
+				Assert.Equal("[screen] " + (int)(width * 0.75f) + "x" + (int)(height * 0.75f), game.Last("[screen]"));
 				Assert.Equal((int)(width * 0.75f), Screen.width);
 				Assert.Equal((int)(height * 0.75f), Screen.height);
 			}

@@ -29,7 +29,7 @@ namespace UnityEngine
 
 		public static string dataPath { get { return Path.Combine(Directory.GetCurrentDirectory(), "Assets"); } }
 		public static string streamingAssetsPath { get; set; } = Path.Combine(Directory.GetCurrentDirectory(), "Assets", "StreamingAssets");
-		public static string temporaryCachePath { get { return Path.Combine(Path.GetTempPath(), "garrirex-cache"); } }
+		public static string temporaryCachePath { get; set; } = Path.Combine(Path.GetTempPath(), "garrirex-cache");	// the host puts it under its save folder
 
 		public static void OpenURL(string url) { HostLoop.Print("[openurl] " + url); }
 		public static void Quit() { HostLoop.Print("[quit]"); }

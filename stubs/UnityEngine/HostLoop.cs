@@ -97,6 +97,7 @@ namespace UnityEngine
 			GUI.labelFrame = -1;
 			Resources.cache.Clear();
 			PlayerPrefs.prefs = null;
+			Caching.index = null;
 			Time.time = Time.deltaTime = Time.smoothDeltaTime = Time.unscaledDeltaTime = Time.realtimeSinceStartup = 0f;
 			Time.timeScale = 1f;
 			Time.frameCount = 0;

@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine.Screen (not the engine): a 1280x720 screen whose size SetResolution changes.
+// Stand-in for Unity's UnityEngine.Screen (not the engine): a 1280x720 screen whose size SetResolution changes (printed).
 namespace UnityEngine
 {
 	public static class Screen
@@ -12,6 +12,7 @@ namespace UnityEngine
 			Screen.width = width;
 			Screen.height = height;
 			fullScreen = fullscreen;
+			HostLoop.Print("[screen] " + width + "x" + height);
 		}
 	}
 }
