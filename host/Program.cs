@@ -14,6 +14,8 @@ public static class HostProgram
 		Settings.Apply(Settings.FindRepoRoot());
 		HostLoop.sceneBuilder = Scenes.Build;
 		HostLoop.quit = () => Environment.Exit(0);
+		// a second argument: the network test scene's inspector mode (GUI or TEST)
+		if (args.Length > 1) Scenes.NetworkTestMode = (ValvanorNetworkTest.Mode)Enum.Parse(typeof(ValvanorNetworkTest.Mode), args[1], true);
 		UnityEngine.SceneManagement.SceneManager.LoadScene(args.Length > 0 ? args[0] : "Boot");
 		Frames(2);
 		string line;
@@ -45,6 +47,14 @@ public static class HostProgram
 		case "click":
 			HostLoop.Click(rest);
 			break;
+		case "type":
+		case "slide": {
+			string[] p = rest.Split(new[] { ' ' }, 2);
+			string value = p.Length > 1 ? p[1] : "";
+			if (!int.TryParse(p[0], out int n) || (cmd == "slide" && !float.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out _))) goto default;
+			HostLoop.Input(cmd, n, value);
+			break;
+		}
 		case "page": {
 			int j = rest.IndexOf(' ');
 			string id = j < 0 ? rest : rest.Substring(0, j);

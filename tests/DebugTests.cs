@@ -97,13 +97,14 @@ public class DebugTests : IDisposable
 	}
 
 	[Fact]
-	public void CacheInfoShowsTheCacheAndCacheClearEmptiesIt()
+	public void CacheInfoShowsTheBundlesOfAnEarlierRunAndCacheClearEmptiesIt()
 	{
-		string bundle = "file://" + Path.Combine(Application.streamingAssetsPath, "AssetBundleServer", GARRIREXRacingServerPath.assetBundleSubDir, "Garage000001.unity3d");
-		using (var game = new Game("DebugMenu", setup: () => Assert.True(WWW.LoadFromCacheOrDownload(bundle, 1, 0).isDone))) {
+		// a first run: the title downloads its bundles into the cache
+		using (var game = new Game(save: keptSave, frames: 30)) { }
+		using (var game = new Game("DebugMenu", save: keptSave)) {
 			game.Type("click キャッシュ情報確認");
-			Assert.Contains("[label]     SpaceOccupied:" + Caching.spaceOccupied, game.output);
-			Assert.NotEqual(0, Caching.spaceOccupied);
+			Assert.Contains("[label]     Path:" + Path.Combine(keptSave, "cache"), game.output);
+			Assert.NotEqual("[label]     SpaceOccupied:0", game.Last("[label]     SpaceOccupied:"));
 			game.Type("click CacheClear");
 			Assert.Equal("[label]     SpaceOccupied:0", game.Last("[label]     SpaceOccupied:"));
 			Assert.Equal("[label]     CleanResult:True", game.Last("[label]     CleanResult:"));
@@ -156,11 +157,13 @@ public class DebugTests : IDisposable
 	}
 
 	[Fact]
-	public void SendLocalNotificationSchedulesItInAMinute()
+	public void SendLocalNotificationSchedulesItInAMinuteAndRemoveCancelsIt()
 	{
 		using (var game = new Game("DebugMenu")) {
 			game.Type("click Register remote notification", "click Send local notification(1min)");
 			Assert.Equal("[notification] in 60 s: local notification test: test test test test test test! (id 0)", game.Last("[notification]"));
+			game.Type("click Remove all local notification");
+			Assert.Equal("[notification] cancel local (id 0)", game.Last("[notification]"));
 		}
 	}
 
@@ -183,6 +186,7 @@ public class DebugTests : IDisposable
 			using (var game = new Game("DebugMenu")) {
 				game.Type("click 0.75x");
 				Assert.Equal("[label] Resolution Ratio:0.75", game.Last("[label] Resolution"));
+				Assert.Equal("[screen] " + (int)(width * 0.75f) + "x" + (int)(height * 0.75f), game.Last("[screen]"));
 				Assert.Equal((int)(width * 0.75f), Screen.width);
 				Assert.Equal((int)(height * 0.75f), Screen.height);
 			}
@@ -216,6 +220,43 @@ public class DebugTests : IDisposable
 			Assert.NotNull(garage.garage);
 			Assert.NotNull(garage.getNormalCar());
 			Assert.Equal(GarageCameraController.CameraMode.Wing, UnityEngine.Object.FindObjectOfType<GarageCameraController>().cameraMode);
+		}
+	}
+
+	[Fact]
+	public void TestGarageLoadsATypedCarIdAndTakesTheSecondPlusAndASlider()
+	{
+		using (var game = new Game("TestGarage")) {
+			game.Type("wait 1", "type 1 30101", "click Load", "wait 1");
+			Assert.Contains("[label] Car=30101", game.output);
+			var wheels = UnityEngine.Object.FindObjectOfType<GarageManager>().carWheels;
+			// the second "+" is the front wheel offset's, the first the vehicle height's
+			game.Type("click ドレスアップ", "click +#2");
+			Assert.True(wheels.align.offsetF > 0f);
+			Assert.Equal(0f, wheels.align.shakou);
+			// slider 1 turns the steering, slider 2 is the front camber
+			game.Type("click 戻る", "click 調整テスト", "slide 2 30");
+			Assert.Equal(30f, wheels.align.camberF);
+			Assert.Equal("[label] 30.00 度", game.Last("[label] 30"));
+		}
+	}
+
+	static string FrontWheel(GarageManager garage)
+	{
+		return garage.getNormalCar().GetComponentsInChildren<Transform>().First(t => t.gameObject.tag == "CarParts_SusFrontL").GetChild(0).name;
+	}
+
+	[Fact]
+	public void TestGarageWheelPickerStepsThroughTheMasterWheelsAndChangesTheCarsWheel()
+	{
+		using (var game = new Game("TestGarage")) {
+			game.Type("wait 1", "click ＞", "click ＞");
+			Assert.Equal("[label] 2/3", game.Last("[label] 2/"));
+			game.Type("click Load", "wait 1");
+			var garage = UnityEngine.Object.FindObjectOfType<GarageManager>();
+			Assert.StartsWith("Wheel001002", FrontWheel(garage));
+			game.Type("click ドレスアップ", "click ＞", "wait 1");
+			Assert.StartsWith("Wheel001003", FrontWheel(garage));
 		}
 	}
 
@@ -254,8 +295,8 @@ public class DebugTests : IDisposable
 		}
 	}
 
-	// The marathon repeats ready + result (won) without story_missions/start, which the dummy refuses for a race not started:
-	// the ready is taken (its gasoline spent), the result refused, and the marathon stops with the story where it was.
+	// The marathon repeats ready + result (won) without story_missions/start; the dummy accepts such a result, as the first
+	// commit's did: each mission readied is won (its coins paid), until a ready names a mission the server doesn't know.
 	[Fact]
 	public void StoryMissionMarathonWinsEachMissionUntilTheServerKnowsNoMore()
 	{
