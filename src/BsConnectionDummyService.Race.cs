@@ -149,6 +149,7 @@ public partial class BsConnectionDummyService
 		if (res.nextRaceParameter != null)
 		{
 			res.nextRaceParameter.story = null;
+			res.nextRaceParameter.scenarioId = null;
 			raceStory = false;
 			string ghost;
 			if (U.ghosts.TryGetValue(res.nextRaceParameter.stageId, out ghost))

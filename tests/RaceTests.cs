@@ -19,9 +19,9 @@ public class RaceTests : IDisposable
 		"page OnUserRegist {\"nickname\":\"VGFybw==\"}", "page OnWaitUserRegist", "wait 3", "page OnStartAvatarRegist {\"select_avatar_id\":2}",
 		"page OnStartCarRegist {\"select_car_id\":54}" };
 	static string Mission(int mission) { return "page OnStoryMissionReady {\"world_id\":1,\"stage_id\":1,\"mission_id\":" + mission + "}"; }
-	// a VS (generic) race against the NPC of mission 0, on the same course
+	// a VS (generic) race against the NPC of mission 1 (whose mission has a story: a VS race shows none), on the same course as mission 0
 	const string VsRace = "page OnRaceGenericReady {\"nextScene\":\"Battle\",\"api_ready\":\"vs_battles/ready\",\"api_start\":\"vs_battles/start\","
-		+ "\"api_result\":\"vs_battles/result\",\"param\":{\"user_id\":\"npc-1-1-0\"}}";
+		+ "\"api_result\":\"vs_battles/result\",\"param\":{\"user_id\":\"npc-1-1-1\"}}";
 
 	// no input but Skip (which starts the countdown)
 	static readonly string[] Plain = { "press Skip", "wait 40" };
