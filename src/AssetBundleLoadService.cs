@@ -92,6 +92,11 @@ public class AssetBundleLoadService : MonoBehaviour, IAsyncRequest<AssetBundleLo
         /// タイムアウトの調査結果.
         /// </summary>
         public AsyncRequestError timeOutCheckError;
+
+        /// <summary>
+        /// ロード中のコルーチン.
+        /// </summary>
+        public Coroutine coroutine;
     }
 
     /// <summary>
@@ -133,7 +138,10 @@ public class AssetBundleLoadService : MonoBehaviour, IAsyncRequest<AssetBundleLo
 
         if (find != null) {
             if (find.state == WorkContext.State.Process) {
-                StopCoroutine("LoadCoroutine");
+                if (find.coroutine != null) {
+                    StopCoroutine(find.coroutine);
+                    find.coroutine = null;
+                }
                 if (find.www != null) {
                     find.www.Dispose();
                     find.www = null;
@@ -224,7 +232,7 @@ public class AssetBundleLoadService : MonoBehaviour, IAsyncRequest<AssetBundleLo
             case WorkContext.State.Idle:
             {
                 work.state = WorkContext.State.Process;
-                StartCoroutine(LoadCoroutine(work));
+                work.coroutine = StartCoroutine(LoadCoroutine(work));
                 break;
             }
             case WorkContext.State.Process:
