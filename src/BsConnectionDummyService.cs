@@ -216,12 +216,14 @@ public partial class BsConnectionDummyService : MonoBehaviour, IBsConnectionServ
 			if (this.db.user.lastStoryMissionWorld <= rec.world_id) {
 				if (this.db.user.lastStoryMissionStage < rec.stage_id) {
 					jsonStage.clear_status = 2;     // ロック
-					jsonStage.mission_clear_ratio = 100;
+					jsonStage.mission_clear_ratio = 0;
 				} else {
 					if (this.db.user.lastStoryMissionStage == rec.stage_id) {
 						jsonStage.clear_status = 1; // 挑戦中
+						jsonStage.mission_clear_ratio = stagesInfo.current_info.mission_clear_ratio;
+					} else {
+						jsonStage.mission_clear_ratio = 100;
 					}
-					jsonStage.mission_clear_ratio = stagesInfo.current_info.mission_clear_ratio;
 				}
 			}
 

@@ -217,7 +217,9 @@ public class ShopTests
 	{
 		using (var game = MainPage()) {
 			game.Type("page OnStoryMissionStageSelect {\"nextScene\":\"Battle\"}");
-			Assert.Equal(1, (int)Json(game)["stages"][0]["clear_status"]);
+			var stages = Json(game)["stages"];
+			Assert.Equal(1, (int)stages[0]["clear_status"]);
+			Assert.Equal(new[] { 2, 0 }, new[] { (int)stages[1]["clear_status"], (int)stages[1]["mission_clear_ratio"] });	// locked, nothing cleared
 			game.Type("page OnStoryMissionMissionSelect {\"world_id\":1,\"stage_id\":1}");
 			var mission = Json(game)["missions"][0];
 			Assert.Equal(1, (int)mission["clear_status"]);
