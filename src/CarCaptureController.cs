@@ -159,8 +159,8 @@ public class CarCaptureController : MonoBehaviour
                 captureIdList.Add(id);
             }
         }
-        int minId = isCaptureAll ? 0 : int.Parse(userSettings.minCarId);
-        int maxId = isCaptureAll ? 999999 : int.Parse(userSettings.maxCarId);
+        int minId = isCaptureAll ? int.Parse(userSettings.minCarId) : 0;
+        int maxId = isCaptureAll ? int.Parse(userSettings.maxCarId) : 999999;
         var htmlIdList = new int[userSettings.htmlCarIdList.Count];
         for (int i = 0; i < htmlIdList.Length; i++)
         {
@@ -525,7 +525,7 @@ public class CarCaptureController : MonoBehaviour
         // Unityのカメラ機能では透過するようなキャプチャが出来ないため、
         // 黒と白で二回レンダリングを行って差分で透過情報を作成する
 
-        var cam = Camera.current;
+        var cam = captureCameras[captureCameraIndex].GetComponentInChildren<Camera>();
         if (cam == null)
         {
             return;
