@@ -19,7 +19,8 @@ public class CarEffectLightBlurManager : MonoBehaviour
 			var garrirexRacing = GARRIREXRacing.instance;
 			if(garrirexRacing != null)
 			{
-				var subObj = garrirexRacing.gameObject.transform.FindChild("EffectLightBlurCamera").gameObject;
+				var subTrans = garrirexRacing.gameObject.transform.FindChild("EffectLightBlurCamera");
+				var subObj = subTrans != null ? subTrans.gameObject : null;
 				if(subObj != null)
 				{
 					CarEffectLightBlurManager script = subObj.GetComponent<CarEffectLightBlurManager>();
