@@ -75,6 +75,8 @@ public class CarMoveGhostAI : MonoBehaviour, ICarMoveAI
                 break;
 
             case RaceAiState.Curve:
+                if ( ghostData == null )
+                    break;
                 if ( currentCornerIndex < ghostData.internalData.corners.Length ) {
                     scheduledDriftOnDist = ghostData.internalData.corners[currentCornerIndex].dist;
                     if ( ghostData.internalData.corners[currentCornerIndex].driftTiming == (int)RaceAiGhostDataParameter.DriftTiming.Ultimate )
