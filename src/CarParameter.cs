@@ -143,6 +143,8 @@ public sealed class CarParameter
 	
 	public void ReloadWheelAlign()
 	{
+        if ( currentDressupInfo == null )
+            return;
         if ( vehicleHeightLevel < 0 )
             wheelAlign.shakou = ( currentDressupInfo.vehicleHeightMin / 1000f ) / 10f * System.Math.Abs( vehicleHeightLevel );
         else
