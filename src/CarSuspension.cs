@@ -57,6 +57,10 @@ public class CarSuspension : MonoBehaviour
     private void LateUpdate()
     {
         Vector3 vector = Vector3.zero;
+        if (this.chassis == null)
+        {
+            return;
+        }
         Vector3 position = this.chassis.transform.position;
         if (Time.deltaTime != 0f)
         {
