@@ -152,7 +152,8 @@ public class CarTextureGenerator : MonoBehaviour
 
         if (GenMode == GEN_MODE.NONE)
         {
-            if (GenerateTiming == GENTIMING.EXTERNAL_SINGLE ||
+            if (GenerateTiming == GENTIMING.START ||
+                GenerateTiming == GENTIMING.EXTERNAL_SINGLE ||
                 GenerateTiming == GENTIMING.EXTERNAL_MULTI)
             {
                 curMode = GEN_MODE.FIRE;
