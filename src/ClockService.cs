@@ -61,7 +61,7 @@ public class ClockService : MonoBehaviour {
 		
 		~StopWatchAndroid()
 		{
-
+			AndroidJNI.AttachCurrentThread();
 			AndroidJNI.DeleteGlobalRef( ptrJavaClass );
 			
 			object[] args = new object[1];

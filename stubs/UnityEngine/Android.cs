@@ -11,6 +11,8 @@ namespace UnityEngine
 		public static IntPtr NewGlobalRef(IntPtr obj) => throw new NotSupportedException("AndroidJNI: no Java VM on this platform");
 		public static IntPtr GetStaticMethodID(IntPtr cls, string name, string sig) => throw new NotSupportedException("AndroidJNI: no Java VM on this platform");
 		public static long CallStaticLongMethod(IntPtr cls, IntPtr method, jvalue[] args) => throw new NotSupportedException("AndroidJNI: no Java VM on this platform");
+		// No Java VM to attach a thread to; 0 is JNI_OK.
+		public static int AttachCurrentThread() { return 0; }
 		// Releasing is a no-op (nothing was made); it may run from a finalizer.
 		public static void DeleteGlobalRef(IntPtr obj) { }
 	}
