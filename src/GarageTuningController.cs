@@ -190,19 +190,19 @@ public class GarageTuningController : MonoBehaviour
 
 			GUILayout.BeginHorizontal();
 			GUILayout.Label("CarID:");
-			this.carId = int.Parse(GUILayout.TextField(this.carId.ToString(), MaxWid70));
+			this.carId = parseIntOr(GUILayout.TextField(this.carId.ToString(), MaxWid70), this.carId);
 			GUILayout.EndHorizontal();
 			GUILayout.BeginHorizontal();
 			GUILayout.Label("色インデックス:");
-			this.carColorIndex = int.Parse(GUILayout.TextField(this.carColorIndex.ToString(), MaxWid70));
+			this.carColorIndex = parseIntOr(GUILayout.TextField(this.carColorIndex.ToString(), MaxWid70), this.carColorIndex);
 			GUILayout.EndHorizontal();
 			GUILayout.BeginHorizontal();
 			GUILayout.Label("ウィングインデックス:");
-			this.wingIndex = int.Parse(GUILayout.TextField(this.wingIndex.ToString(), MaxWid70));
+			this.wingIndex = parseIntOr(GUILayout.TextField(this.wingIndex.ToString(), MaxWid70), this.wingIndex);
 			GUILayout.EndHorizontal();
 			GUILayout.BeginHorizontal();
 			GUILayout.Label("エアロインデックス:");
-			this.aeroIndex = int.Parse(GUILayout.TextField(this.aeroIndex.ToString(), MaxWid70));
+			this.aeroIndex = parseIntOr(GUILayout.TextField(this.aeroIndex.ToString(), MaxWid70), this.aeroIndex);
 			GUILayout.EndHorizontal();
 
 			GUILayout.BeginHorizontal();
@@ -265,7 +265,7 @@ public class GarageTuningController : MonoBehaviour
 
 			GUILayout.BeginHorizontal();
 			GUILayout.Label("ガレージID:");
-			this.garageId = int.Parse(GUILayout.TextField(this.garageId.ToString(), MaxWid70));
+			this.garageId = parseIntOr(GUILayout.TextField(this.garageId.ToString(), MaxWid70), this.garageId);
 			GUILayout.EndHorizontal();
 			if (GUILayout.Button("ガレージロード", MinWid100)) {
 				garageManager.LoadGarage(this.garageId);
@@ -523,7 +523,7 @@ public class GarageTuningController : MonoBehaviour
 
 				GUILayout.Space(10);
 				GUILayout.Label("異方性:");
-				TextureBlendScript.anisoLevel = int.Parse(GUILayout.TextField(TextureBlendScript.anisoLevel.ToString(), MaxWid70));
+				TextureBlendScript.anisoLevel = parseIntOr(GUILayout.TextField(TextureBlendScript.anisoLevel.ToString(), MaxWid70), TextureBlendScript.anisoLevel);
 				GUILayout.EndHorizontal();
 
 				GUILayout.Space(10);
@@ -587,6 +587,11 @@ public class GarageTuningController : MonoBehaviour
 			return sname.Substring("Custom/".Length);
 		}
 		return sname;
+	}
+
+	private static int parseIntOr(string text, int current) {
+		int value;
+		return int.TryParse(text, out value) ? value : current;
 	}
 
 	//--------------------
