@@ -22,7 +22,7 @@ public class HCBattlePageScript : htmlControllerBase
             if (!TryParseString(args, "message", null, out message1))
                 message1 = null;
             if (!TryParseString(args, "message2", null, out message2))
-                message1 = null;
+                message2 = null;
             
             if (!TryParseString(args, "leave_time", null, out leaveTimeString))
                 message1 = null;

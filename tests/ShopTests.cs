@@ -261,6 +261,9 @@ public class ShopTests
 			Assert.EndsWith(" s: GARRIREX Racing: Boss leaves soon (id 4)", line);
 			Assert.InRange(int.Parse(line.Split(' ')[2]), 2990, 3000);
 			Assert.DoesNotContain(game.output, l => l.Contains("Event over"));
+			game.Type("page OnReceiveEventEnemyLeaveTime {\"nextScene\":\"Battle\",\"message\":\"Boss leaves at once\",\"leave_time\":\"" + leave
+				+ "\",\"end_time\":\"" + end + "\",\"offset_seconds\":600,\"offset_seconds2\":60}");
+			Assert.EndsWith(": Boss leaves at once (id 4)", game.Last("[notification]"));	// without a second message
 		}
 	}
 
