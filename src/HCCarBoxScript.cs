@@ -302,6 +302,7 @@ public class HCCarBoxScript : htmlSortControllerBase
         ui.AddEventHandler(eventIDSwap, OnSwap);
         ui.AddEventHandler(eventIDSwapCarBox, OnSwapCarBoxList);
         ui.AddEventHandler(eventIDSwapGarage, OnSwapGarageList);
+        ui.AddEventHandler(eventIDViewCar, OnViewCar);
         ui.AddEventHandler(eventIDExitCarBox, OnExitCarBox);
     }
 
@@ -313,6 +314,7 @@ public class HCCarBoxScript : htmlSortControllerBase
         ui.RemoveEventHandler(eventIDSwap, OnSwap);
         ui.RemoveEventHandler(eventIDSwapCarBox, OnSwapCarBoxList);
         ui.RemoveEventHandler(eventIDSwapGarage, OnSwapGarageList);
+        ui.RemoveEventHandler(eventIDViewCar, OnViewCar);
         ui.RemoveEventHandler(eventIDExitCarBox, OnExitCarBox);
     }
 }

@@ -108,6 +108,8 @@ public class GarageTests
 			Assert.Equal(1, (int)swap["car_box_cars_num"]);
 			game.Type("page OnShowSwapCarBoxList");
 			Assert.Equal(new[] { id }, HaveIds(Next(game)));
+			game.Type("page OnCarBoxViewCar {\"have_id\":" + id + "}");
+			Assert.Equal(id, UnityEngine.Object.FindObjectOfType<WebController>().GetLoadCarHaveId());
 			game.Type("page OnExitCarBox", "page OnGarageCarSelectList");
 			Assert.DoesNotContain(id, HaveIds(Next(game)));
 		}
