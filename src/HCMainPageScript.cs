@@ -72,7 +72,7 @@ public class HCMainPageScript : htmlControllerBase
         if (OutGamePlayerPrefs.cloudBackup)
         {
             var diffTime = System.DateTime.Now - GARRIREXRacing.service.cloudBackupService.lastUploadTime;
-            if (diffTime.Minutes >= 5)
+            if (diffTime.TotalMinutes >= 5)
             {
                 var request = new CloudBackupService.Protocol.Upload.Request();
                 request.isOverride = true;
