@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Text;
+using System.Globalization;
 using UnityEngine;
 
 /// <summary>
@@ -436,7 +437,7 @@ public class HCOptionScript : htmlControllerBase {
         }
         float f;
         string str;
-        if(TryParseString(args, "resolution_ratio", "1.0", out str) && (float.TryParse(str, out f))) {
+        if(TryParseString(args, "resolution_ratio", "1.0", out str) && (float.TryParse(str, NumberStyles.Float, CultureInfo.InvariantCulture, out f))) {
             OutGamePlayerPrefs.resolutionRatio = f;
             GARRIREXRacing.service.resolutionService.ratio = OutGamePlayerPrefs.resolutionRatio;
         }
@@ -651,7 +652,7 @@ public class HCOptionScript : htmlControllerBase {
         buf.Append("\"share\":").Append(OutGamePlayerPrefs.shareGamePlay.ToJsonString()).Append(",");
         buf.Append("\"race_start_video_quality_confirm\":").Append(OutGamePlayerPrefs.raceStartVideoQualityConfirm.ToJsonString()).Append(",");
         buf.Append("\"resolution\":").Append(OutGamePlayerPrefs.resolution.ToString()).Append(",");
-        buf.Append("\"resolution_ratio\":").Append(OutGamePlayerPrefs.resolutionRatio.ToString());
+        buf.Append("\"resolution_ratio\":").Append(OutGamePlayerPrefs.resolutionRatio.ToString(CultureInfo.InvariantCulture));
 
         buf.Append("}");
 

@@ -1,5 +1,6 @@
 // Out-game jobs 4 (issue 12): profile, avatar, team, friends, ranking, codes, transfer, options, sign-in, contact, downloads, quit.
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -59,6 +60,17 @@ public class OptionTests : IDisposable
 				"{\"headlight\":false,\"tail_blur\":true,\"share\":false,\"race_start_video_quality_confirm\":true,\"resolution\":2,\"resolution_ratio\":0.75}",
 				"{\"battle\":false}" },
 				shown.Select(e => { game.Type("page " + e); return Page(game).Substring("[js] PageTransition.Next(".Length).TrimEnd(')', ';'); }));
+		}
+		// A device whose locale writes decimals with a comma reads and shows the page's dotted ratio as it is.
+		var culture = CultureInfo.CurrentCulture;
+		CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+		try {
+			using (var game = Again("Option", keptSave)) {
+				game.Type("page OnSetVideoQualitySettings {\"resolution_ratio\":\"0.5\"}", "page OnShowVideoQualitySettings");
+				Assert.EndsWith("\"resolution_ratio\":0.5});", Page(game));
+			}
+		} finally {
+			CultureInfo.CurrentCulture = culture;
 		}
 	}
 
