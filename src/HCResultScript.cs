@@ -11,6 +11,11 @@ public class HCResultScript : htmlControllerBase
 
         webController.SetInReview(GARRIREXRacing.instance.inReview);
         webController.LoadMyCarObject();
+        if (resultRequest == null)
+        {
+            webController.NextPage();
+            return;
+        }
         resultRequest.isStartPage = true;
 
         StartCoroutine(waitDoneSendResult((json)=>{
