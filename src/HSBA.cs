@@ -105,7 +105,7 @@ public class HSBA {
 			r = irr;
 		} else {
 			// hueの値には自然数を加算しても同じ色になるので小数部分を取り出します。
-			if (hue > 1f) {
+			if (hue < 0f || hue >= 1f) {
 				hue -= Mathf.Floor(hue);
 			}
 			float f = hue * 6f;
