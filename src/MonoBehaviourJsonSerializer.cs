@@ -104,6 +104,7 @@ public static class MonoBehaviourJsonSerializer
 					IMonoBehaviorJsonSerializable monoBehaviorJsonSerializable = (IMonoBehaviorJsonSerializable)(object)rootObject.AddComponent(Type.GetType(item.key));
 					monoBehaviorJsonSerializable.Deserialize(item.value);
 				}
+				jsonPack.objectName = null;
 				break;
 			}
 		}
