@@ -39,7 +39,7 @@ public class NitroZoomCameraScript : MonoBehaviour, IMonoBehaviorJsonSerializabl
 				      v = (v < 0) ? -1 : 1;
 				      v *= targetSpeed;
 
-				camera.fieldOfView += v * targetSpeed * Time.deltaTime;
+				camera.fieldOfView += v * Time.deltaTime;
 
 				if( targetFieldOfView > this.awakeFieldOfView ){
 					camera.fieldOfView = Mathf.Clamp( camera.fieldOfView, awakeFieldOfView, targetFieldOfView );
