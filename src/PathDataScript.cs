@@ -235,7 +235,7 @@ public class PathDataScript
 						
 						if ( pev == EventID.None )
 						{
-							break;
+							continue;
 						}
 						
 						foreach ( Event pairEvent in ep.events )
