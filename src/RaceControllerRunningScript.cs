@@ -119,7 +119,7 @@ public class RaceControllerRunningScript : RaceControllerComponent
             }
 
             float[] plCheckPoints = playerRaceInfo.CheckPointTimes;
-            float[] eneCheckPoints = enemyRaceInfo.CheckPointTimes;
+            float[] eneCheckPoints = enemyRaceInfo != null ? enemyRaceInfo.CheckPointTimes : new float[0];
 
             if (currentCheckPointId < plCheckPoints.Length && currentCheckPointId < eneCheckPoints.Length)
             {
