@@ -933,7 +933,7 @@ public class RaceControllerSceneInitScript : RaceControllerComponent
         string raceId = GARRIREXRacing.instance.nextRaceParameter.raceId;
         this.updateFunction = this.StateRaceStartWawit;
 
-        if (this.stageRenderSetting.currentPresetParameter != null)
+        if (this.stageRenderSetting != null && this.stageRenderSetting.currentPresetParameter != null)
         {
             RaceControllerComponent.db.RaceUI.AtlasReplacement(this.stageRenderSetting.currentPresetParameter.enableCarLight);
         }
