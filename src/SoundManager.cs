@@ -480,7 +480,7 @@ public class SoundManager : MonoBehaviour
                     {
                         src.fadeIn(0, true);
                     }
-                    return;
+                    if (src.isPlaying()) return;
                 }
                 else
                 {
