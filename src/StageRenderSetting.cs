@@ -70,8 +70,10 @@ public class StageRenderSetting : MonoBehaviour ,IMonoBehaviorJsonSerializable
 			{
 				if(rd.gameObject.tag != "Stage_MaterialColorIgnore")
 				{
-					MaterialPropertyBlock mpb = new MaterialPropertyBlock();
-					foreach(Material mat in rd.sharedMaterials) {
+					Material[] mats = rd.sharedMaterials;
+					for(int mi = 0; mi < mats.Length; mi++) {
+						Material mat = mats[mi];
+						MaterialPropertyBlock mpb = new MaterialPropertyBlock();
 						if(mat.HasProperty("_Color")) {
 							Color c = mat.color;
 							float a = c.a;
@@ -86,8 +88,8 @@ public class StageRenderSetting : MonoBehaviour ,IMonoBehaviorJsonSerializable
 							c.a = a;
 							mpb.SetColor("_TintColor", c);
 						}
+						rd.SetPropertyBlock(mpb, mi);
 					}
-					rd.SetPropertyBlock(mpb);
 				}
 			}
 		}

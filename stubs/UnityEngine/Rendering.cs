@@ -56,6 +56,7 @@ namespace UnityEngine
 		Material[] mats = new Material[0];
 		bool instanced;
 		MaterialPropertyBlock block;
+		Dictionary<int, MaterialPropertyBlock> materialBlocks = new Dictionary<int, MaterialPropertyBlock>();
 		public bool enabled = true, receiveShadows = true;
 		public Rendering.ShadowCastingMode shadowCastingMode = Rendering.ShadowCastingMode.On;
 
@@ -78,6 +79,7 @@ namespace UnityEngine
 		}
 
 		public void SetPropertyBlock(MaterialPropertyBlock b) { block = new MaterialPropertyBlock(); block.colors = new Dictionary<string, Color>(b.colors); }
+		public void SetPropertyBlock(MaterialPropertyBlock b, int materialIndex) { materialBlocks[materialIndex] = new MaterialPropertyBlock { colors = new Dictionary<string, Color>(b.colors) }; }
 	}
 
 	public class MeshRenderer : Renderer { }
