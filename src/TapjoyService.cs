@@ -494,7 +494,7 @@ public class TapjoyService : MonoBehaviour
 	public bool ShowAnnouncement(AnnouncementID id)
 	{
 		string name = this._placementAnnouncements[(int)id];
-		if (!this._tjpAnnouncement.ContainsKey(name))
+		if (!this._tjpAnnouncement.ContainsKey(name) || this._tjpAnnouncement[name] == null)
 		{
 			return false;
 		}
