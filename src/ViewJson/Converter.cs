@@ -167,7 +167,9 @@ namespace ViewJson {
 					line.aichaku_xp = car.possession.aichaku_xp;
 					line.aichaku_next_xp = car.possession.aichaku_next_xp;
 					line.favorite_flag = car.possession.favorite_flag;
-					line.grade_up_car_id = car.common.grade_up_car_id;
+					if (car.common != null) {
+						line.grade_up_car_id = car.common.grade_up_car_id;
+					}
 
 					var activateTime = CalcPartsActivateTimeAll(car);
 					if (activateTime > 0) {
