@@ -18,7 +18,7 @@ namespace ViewJson
 
 		protected int coin;
 		protected int patrsCost;
-		protected ViewJson.PartsPowerUp.Parts[] partsArray;
+		protected ViewJson.PartsPowerUp.Parts[] partsArray = new ViewJson.PartsPowerUp.Parts[0];
 
 		public PartsPowerUp(JalvoDex.Protocol.UserPartsGetAllParts.Response res) {
 			if(res.raw == null) { return; }
