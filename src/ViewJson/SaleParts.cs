@@ -7,7 +7,7 @@ namespace ViewJson
 	public class SaleParts
 	{
 		protected int coin;
-		protected Parts[] partsArray;
+		protected Parts[] partsArray = new Parts[0];
 
 		public SaleParts(JalvoDex.Protocol.SalesGetPartsInfo.Response res)
 		{
