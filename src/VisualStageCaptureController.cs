@@ -139,33 +139,39 @@ public class VisualStageCaptureController : MonoBehaviour
         }
     }
 
+    private static int ParseOrKeep(string text, int current)
+    {
+        int value;
+        return int.TryParse(text, out value) ? value : current;
+    }
+
     private void OnGUI()
     {
         if (editMode == EditMode.Edit)
         {
             GUILayout.BeginHorizontal();
             GUILayout.Label("CarID:");
-            carId = int.Parse(GUILayout.TextField(carId.ToString()));
+            carId = ParseOrKeep(GUILayout.TextField(carId.ToString()), carId);
             GUILayout.EndHorizontal();
 
             GUILayout.BeginHorizontal();
             GUILayout.Label("色インデックス:");
-            carColorIndex = int.Parse(GUILayout.TextField(carColorIndex.ToString()));
+            carColorIndex = ParseOrKeep(GUILayout.TextField(carColorIndex.ToString()), carColorIndex);
             GUILayout.EndHorizontal();
 
             GUILayout.BeginHorizontal();
             GUILayout.Label("ウィングインデックス:");
-            wingIndex = int.Parse(GUILayout.TextField(wingIndex.ToString()));
+            wingIndex = ParseOrKeep(GUILayout.TextField(wingIndex.ToString()), wingIndex);
             GUILayout.EndHorizontal();
 
             GUILayout.BeginHorizontal();
             GUILayout.Label("エアロインデックス:");
-            aeroIndex = int.Parse(GUILayout.TextField(aeroIndex.ToString()));
+            aeroIndex = ParseOrKeep(GUILayout.TextField(aeroIndex.ToString()), aeroIndex);
             GUILayout.EndHorizontal();
 
             GUILayout.BeginHorizontal();
             GUILayout.Label("ホイールID:");
-            wheelId = int.Parse(GUILayout.TextField(wheelId.ToString()));
+            wheelId = ParseOrKeep(GUILayout.TextField(wheelId.ToString()), wheelId);
             GUILayout.EndHorizontal();
 
             GUILayout.BeginHorizontal();
@@ -211,7 +217,7 @@ public class VisualStageCaptureController : MonoBehaviour
 
             GUILayout.BeginHorizontal();
             GUILayout.Label("適用するモデルプリセット:");
-            applyStagePreset = int.Parse(GUILayout.TextField(applyStagePreset.ToString()));
+            applyStagePreset = ParseOrKeep(GUILayout.TextField(applyStagePreset.ToString()), applyStagePreset);
             GUILayout.EndHorizontal();
 
             if (GUILayout.Button("プリセット適用"))
