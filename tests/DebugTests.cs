@@ -1,4 +1,4 @@
-// Debug build (issue 14): the debug menu, the old debug main menu and the test scenes.
+// Debug build: the debug menu, the old debug main menu and the test scenes.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;

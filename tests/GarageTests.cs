@@ -1,4 +1,4 @@
-// Garage pages (issue 10): garage, battle car list, car box, grade-up, dress-up, tune-up, parts power-up, selling.
+// Garage pages: garage, battle car list, car box, grade-up, dress-up, tune-up, parts power-up, selling.
 // Each test starts at Boot, registers and logs in through the page events, then types the job's page events.
 using System.Linq;
 using Newtonsoft.Json.Linq;

@@ -1,4 +1,4 @@
-// Out-game jobs 4 (issue 12): profile, avatar, team, friends, ranking, codes, transfer, options, sign-in, contact, downloads, quit.
+// Profile and option pages: profile, avatar, team, friends, ranking, codes, transfer, options, sign-in, contact, downloads, quit.
 using System;
 using System.Globalization;
 using System.IO;

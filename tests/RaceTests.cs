@@ -1,4 +1,4 @@
-// The race (issue 13): a story mission race started from the main page with typed buttons, the tutorial race, and the
+// The race: a story mission race started from the main page with typed buttons, the tutorial race, and the
 // way back to the result page. The rival of world 1, stage 1, mission 0 is the dummy's AI in car 50 (ai_level 40).
 using System;
 using System.IO;

@@ -1,4 +1,4 @@
-// Issue 11 jobs: gasha, shops, items, presents, ads, missions, battles, result. Each test starts at Boot, reaches the
+// Shop and battle pages: gasha, shops, items, presents, ads, missions, battles, result. Each test starts at Boot, reaches the
 // main page through the title, registration and tutorial pages (typed page events), then types the job's events and
 // checks what the page gets and what the dummy server's database keeps.
 using System;

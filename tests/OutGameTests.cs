@@ -1,8 +1,8 @@
-// Out-game jobs 1 (issue 9): title, registration, tutorial, story, main page, my page, timers, API call, sound control.
+// Out-game pages: title, registration, tutorial, story, main page, my page, timers, API call, sound control.
 using System.Linq;
 using Xunit;
 
-public class OutGame1Tests : System.IDisposable
+public class OutGameTests : System.IDisposable
 {
 	string keptSave;
 
