@@ -63,19 +63,17 @@ public static class MonoBehaviourJsonSerializer
 		MonoBehaviour monoBehaviour = null;
 		try
 		{
-			MonoBehaviour[] array = components;
-			foreach (MonoBehaviour monoBehaviour2 in array)
+			foreach (MonoBehaviour component in components)
 			{
-				monoBehaviour = monoBehaviour2;
-				IMonoBehaviorJsonSerializable monoBehaviorJsonSerializable = (IMonoBehaviorJsonSerializable)(object)monoBehaviour2;
-				list.Add(new JsonPack.Pair(monoBehaviour2.GetType().FullName, monoBehaviorJsonSerializable.Serialize()));
+				monoBehaviour = component;
+				IMonoBehaviorJsonSerializable monoBehaviorJsonSerializable = (IMonoBehaviorJsonSerializable)component;
+				list.Add(new JsonPack.Pair(component.GetType().FullName, monoBehaviorJsonSerializable.Serialize()));
 			}
 			if (isDeleteComponent)
 			{
-				MonoBehaviour[] array2 = components;
-				foreach (MonoBehaviour monoBehaviour3 in array2)
+				foreach (MonoBehaviour component in components)
 				{
-					UnityEngine.Object.DestroyImmediate(monoBehaviour3, true);
+					UnityEngine.Object.DestroyImmediate(component, true);
 				}
 			}
 		}
@@ -94,14 +92,13 @@ public static class MonoBehaviourJsonSerializer
 
 	private static void Deserialize(GameObject rootObject, JsonPack[] jsonPackArray)
 	{
-		JsonPack[] array = jsonPackArray;
-		foreach (JsonPack jsonPack in array)
+		foreach (JsonPack jsonPack in jsonPackArray)
 		{
 			if (rootObject.name == jsonPack.objectName)
 			{
 				foreach (JsonPack.Pair item in jsonPack.scriptJsonDic)
 				{
-					IMonoBehaviorJsonSerializable monoBehaviorJsonSerializable = (IMonoBehaviorJsonSerializable)(object)rootObject.AddComponent(Type.GetType(item.key));
+					IMonoBehaviorJsonSerializable monoBehaviorJsonSerializable = (IMonoBehaviorJsonSerializable)rootObject.AddComponent(Type.GetType(item.key));
 					monoBehaviorJsonSerializable.Deserialize(item.value);
 				}
 				jsonPack.objectName = null;
