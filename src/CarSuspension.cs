@@ -42,8 +42,7 @@ public class CarSuspension : MonoBehaviour
         foreach (Transform transform in base.GetComponentsInChildren<Transform>())
         {
             GameObject gameObject = transform.gameObject;
-            string tag;
-            switch ((tag = gameObject.tag))
+            switch (gameObject.tag)
             {
                 case "CarParts_Chassis":
                     {
@@ -56,7 +55,7 @@ public class CarSuspension : MonoBehaviour
 
     private void LateUpdate()
     {
-        Vector3 vector = Vector3.zero;
+        Vector3 chassisVelocity = Vector3.zero;
         if (this.chassis == null)
         {
             return;
@@ -64,28 +63,28 @@ public class CarSuspension : MonoBehaviour
         Vector3 position = this.chassis.transform.position;
         if (Time.deltaTime != 0f)
         {
-            vector = (position - this.oldPosition) / Time.deltaTime;
+            chassisVelocity = (position - this.oldPosition) / Time.deltaTime;
         }
-        Vector3 a = Vector3.zero;
+        Vector3 shakeForce = Vector3.zero;
         if (this.bodyShake)
         {
-            float num = Time.time * 50f;
-            float num2 = 300f;
-            a.x = Mathf.Sin(num * 1.1f) * num2;
-            a.y = 0f;
-            a.z = Mathf.Sin(num * 1.3f) * num2;
+            float shakePhase = Time.time * 50f;
+            float shakeAmplitude = 300f;
+            shakeForce.x = Mathf.Sin(shakePhase * 1.1f) * shakeAmplitude;
+            shakeForce.y = 0f;
+            shakeForce.z = Mathf.Sin(shakePhase * 1.3f) * shakeAmplitude;
             this.bodyShake = false;
         }
         float deltaTime = Time.deltaTime;
-        Vector3 vector2 = Vector3.zero;
+        Vector3 chassisAcceleration = Vector3.zero;
         if (deltaTime != 0f)
         {
-            vector2 = (vector - this.oldMoveVelocity) / deltaTime;
+            chassisAcceleration = (chassisVelocity - this.oldMoveVelocity) / deltaTime;
         }
-        Vector3 vector3 = Quaternion.Inverse(base.transform.rotation) * vector2;
-        Vector3 a2 = -this.spring * this.virtualCenterOfMassPos - this.damping * this.virtualCenterOfMassVelocity;
-        Vector3 vector4 = (a2 + a) / this.virtualMass;
-        this.virtualCenterOfMassVelocity += (vector4 - vector3) * deltaTime;
+        Vector3 localAcceleration = Quaternion.Inverse(base.transform.rotation) * chassisAcceleration;
+        Vector3 springForce = -this.spring * this.virtualCenterOfMassPos - this.damping * this.virtualCenterOfMassVelocity;
+        Vector3 virtualAcceleration = (springForce + shakeForce) / this.virtualMass;
+        this.virtualCenterOfMassVelocity += (virtualAcceleration - localAcceleration) * deltaTime;
         this.virtualCenterOfMassVelocity = Vector3.ClampMagnitude(this.virtualCenterOfMassVelocity, 10f);
         this.virtualCenterOfMassPos += this.virtualCenterOfMassVelocity * deltaTime;
         this.virtualCenterOfMassPos = Vector3.ClampMagnitude(this.virtualCenterOfMassPos, 10f);
@@ -96,7 +95,7 @@ public class CarSuspension : MonoBehaviour
             euler.z = Mathf.Clamp(euler.z, -this.rollClamp, this.rollClamp);
             this.chassis.transform.localRotation = Quaternion.Euler(euler);
         }
-        this.oldMoveVelocity = vector;
+        this.oldMoveVelocity = chassisVelocity;
         this.oldPosition = position;
     }
 }
