@@ -233,8 +233,7 @@ public class CarScript : MonoBehaviour
         {
             GameObject gameObject = transform.gameObject;
             this.checkColliderObj(gameObject);
-            string tag;
-            switch ((tag = gameObject.tag))
+            switch (gameObject.tag)
             {
                 case "CarLocator_NoseOffset":
                     {
@@ -266,17 +265,16 @@ public class CarScript : MonoBehaviour
         }
         if (this.driftPivot != null)
         {
-            foreach (Transform transform2 in base.GetComponentsInChildren<Transform>())
+            foreach (Transform transform in base.GetComponentsInChildren<Transform>())
             {
-                GameObject gameObject2 = transform2.gameObject;
-                string name;
-                switch ((name = gameObject2.name))
+                GameObject gameObject = transform.gameObject;
+                switch (gameObject.name)
                 {
                     case "OffsetChassis":
                     case "OffsetNeon":
                     case "OffsetShadow":
                         {
-                            gameObject2.transform.parent = this.driftPivot.transform;
+                            gameObject.transform.parent = this.driftPivot.transform;
                             break;
                         }
                 }
@@ -334,12 +332,12 @@ public class CarScript : MonoBehaviour
             for (int i = 0; i < ids.Length; i++)
             {
                 SoundManager.SoundID id = ids[i];
-                GameObject gameObject2 = SoundManager.InstantiateObj(id);
-                if (!(gameObject2 == null))
+                GameObject soundObject = SoundManager.InstantiateObj(id);
+                if (soundObject != null)
                 {
-                    gameObject2.transform.parent = this.sound3ds.transform;
-                    UtilValsarel.resetTransform(gameObject2);
-                    this.audioDataSets[i].source = gameObject2.GetComponent<CriAtomSource>();
+                    soundObject.transform.parent = this.sound3ds.transform;
+                    UtilValsarel.resetTransform(soundObject);
+                    this.audioDataSets[i].source = soundObject.GetComponent<CriAtomSource>();
                 }
             }
             if (this.engineSound.source != null)
@@ -358,12 +356,12 @@ public class CarScript : MonoBehaviour
         {
             return null;
         }
-        AudioSource component = gameObject.GetComponent<AudioSource>();
-        if (component == null)
+        AudioSource audioSource = gameObject.GetComponent<AudioSource>();
+        if (audioSource == null)
         {
             return null;
         }
-        return component.clip;
+        return audioSource.clip;
     }
 
     private void checkColliderObj(GameObject obj)
@@ -384,9 +382,9 @@ public class CarScript : MonoBehaviour
         }
         else
         {
-            float num = this.colliderScale.x * this.colliderScale.z;
-            float num2 = lossyScale.x * lossyScale.z;
-            if (num2 > num)
+            float colliderArea = this.colliderScale.x * this.colliderScale.z;
+            float area = lossyScale.x * lossyScale.z;
+            if (area > colliderArea)
             {
                 this.colliderObj = obj;
                 this.colliderScale = lossyScale;
@@ -402,10 +400,10 @@ public class CarScript : MonoBehaviour
         {
             return;
         }
-        float num = 1.225f;
-        float num2 = 2.25f;
-        float num3 = 0.5f * num * (this.speed * this.speed) * num2 * this.dragCoefficient;
-        this.speed -= num3 / this.mass * Time.deltaTime;
+        float airDensity = 1.225f;
+        float frontalArea = 2.25f;
+        float dragForce = 0.5f * airDensity * (this.speed * this.speed) * frontalArea * this.dragCoefficient;
+        this.speed -= dragForce / this.mass * Time.deltaTime;
         this.speed = Mathf.Max(0f, this.speed);
         float wheelOmega = this.speed / this.wheelRadius + Mathf.Abs(this.engine.EngineOmega / this.engine.totalGearRatio * this.slipRatio);
         CarEngine.ShiftControlInput shiftControlInput = new CarEngine.ShiftControlInput();
@@ -424,25 +422,25 @@ public class CarScript : MonoBehaviour
         updateInput.wheelOmega = wheelOmega;
         updateInput.speedMs = this.speed;
         this.engine.Update(updateInput);
-        float num4 = this.engine.WheelOutForce * (1f - this.slipRatio);
-        float num5 = this.brake * Mathf.Pow(this.speed, 2f) * CarScript.brakeCoeff;
-        float num6 = 0f;
+        float driveForce = this.engine.WheelOutForce * (1f - this.slipRatio);
+        float brakeForce = this.brake * Mathf.Pow(this.speed, 2f) * CarScript.brakeCoeff;
+        float slopeForce = 0f;
         if (GARRIREXRacing.instance.debugParameters.enableSlopeForce)
         {
             if (this.carInfo.path.pathSource.enableSlope)
             {
                 if (this.speed > this.slopeForceThresholdSpeed)
                 {
-                    Vector3 a = Vector3.down * this.gravityForSlopeForce * this.mass;
-                    num6 = Vector3.Dot(a, base.gameObject.transform.forward);
+                    Vector3 gravityForce = Vector3.down * this.gravityForSlopeForce * this.mass;
+                    slopeForce = Vector3.Dot(gravityForce, base.gameObject.transform.forward);
                 }
             }
         }
-        float num7 = num4 - num5 + num6;
-        this.speed += num7 / this.mass * Time.deltaTime;
-        float num8 = this.engine.EngineRpm / (this.engine.performance.gearRatios[this.engine.ShiftPos] * this.engine.performance.finalGearRatio) * (2f * this.wheelRadius * 3.14159274f) / 60f;
-        num8 += ((!this.isInUseNitro) ? 0f : this.nitroOverSpeed);
-        this.speed = Mathf.Clamp(this.speed, 0f, num8);
+        float totalForce = driveForce - brakeForce + slopeForce;
+        this.speed += totalForce / this.mass * Time.deltaTime;
+        float maxSpeed = this.engine.EngineRpm / (this.engine.performance.gearRatios[this.engine.ShiftPos] * this.engine.performance.finalGearRatio) * (2f * this.wheelRadius * Mathf.PI) / 60f;
+        maxSpeed += ((!this.isInUseNitro) ? 0f : this.nitroOverSpeed);
+        this.speed = Mathf.Clamp(this.speed, 0f, maxSpeed);
         this.UpdateNitro();
         this.UpdateMiniNitro();
         this.UpdateRocketStart();
@@ -459,24 +457,24 @@ public class CarScript : MonoBehaviour
             {
                 this.engineSound.source.Stop();
             }
-            float num9 = 0.2f + this.orgEnginePitch * (this.engine.EngineRpm / 3500f);
-            float num10 = 1200f * Mathf.Log(num9) / Mathf.Log(2f);
-            this.engineSound.source.pitch = num10;
+            float pitchRatio = 0.2f + this.orgEnginePitch * (this.engine.EngineRpm / 3500f);
+            float pitchCents = 1200f * Mathf.Log(pitchRatio) / Mathf.Log(2f);
+            this.engineSound.source.pitch = pitchCents;
         }
         if (this.isInUseNitro)
         {
-            CarSuspension component = base.gameObject.GetComponent<CarSuspension>();
-            if (component != null)
+            CarSuspension suspension = base.gameObject.GetComponent<CarSuspension>();
+            if (suspension != null)
             {
-                component.SendMessage("EnableBodyShake");
+                suspension.SendMessage("EnableBodyShake");
             }
         }
-        DataLogger component2 = base.gameObject.GetComponent<DataLogger>();
-        if (component2 != null)
+        DataLogger dataLogger = base.gameObject.GetComponent<DataLogger>();
+        if (dataLogger != null)
         {
-            component2.current.accel = num4;
-            component2.current.brake = num5;
-            component2.current.rpm = this.engine.EngineRpm;
+            dataLogger.current.accel = driveForce;
+            dataLogger.current.brake = brakeForce;
+            dataLogger.current.rpm = this.engine.EngineRpm;
         }
         this.prevPosi = this.nowPosi;
         this.nowPosi = base.transform.position;
@@ -489,14 +487,12 @@ public class CarScript : MonoBehaviour
 
     public float getRealSpeed()
     {
-        float result = (this.nowDeltaTime != 0f) ? (this.getFrameSpeed() / this.nowDeltaTime) : 0f;
-        return result;
+        return (this.nowDeltaTime != 0f) ? (this.getFrameSpeed() / this.nowDeltaTime) : 0f;
     }
 
     public float getFrameSpeed()
     {
-        float result = Vector3.Distance(this.prevPosi, this.nowPosi);
-        return result;
+        return Vector3.Distance(this.prevPosi, this.nowPosi);
     }
 
     public void RequestShift(CarEngine.ShiftState shift)
@@ -511,11 +507,11 @@ public class CarScript : MonoBehaviour
 
     public float CalcNoseOffset(float rate, float outRate, float driftAngle)
     {
-        RaceCarInformation component = base.gameObject.GetComponent<RaceCarInformation>();
-        if (component && component.path)
+        RaceCarInformation raceCarInformation = base.gameObject.GetComponent<RaceCarInformation>();
+        if (raceCarInformation && raceCarInformation.path)
         {
-            float num = Mathf.Cos(0.0174532924f * driftAngle) * this.noseOffset;
-            return component.path.IteratePathPosisionRatio(rate, outRate, num);
+            float driftNoseOffset = Mathf.Cos(Mathf.Deg2Rad * driftAngle) * this.noseOffset;
+            return raceCarInformation.path.IteratePathPosisionRatio(rate, outRate, driftNoseOffset);
         }
         return rate;
     }
@@ -646,8 +642,7 @@ public class CarScript : MonoBehaviour
                 }
             }
             this.speedNitroCoeff = Mathf.Min(this.speed * 3.6f * RaceCarInformation.SPEEDMAG, 100f) / 100f;
-            float num = this.nitroAccelerationMs * this.speedNitroCoeff * Time.deltaTime;
-            this.speed += num;
+            this.speed += this.nitroAccelerationMs * this.speedNitroCoeff * Time.deltaTime;
         }
     }
 
