@@ -198,19 +198,19 @@ namespace ViewJson
 	
 		private int LessCorrectionValue(JalvoDex.JsonSchema.Response.Car.PartsSlot.Parts x, JalvoDex.JsonSchema.Response.Car.PartsSlot.Parts y)
 		{
-			int num = 0;
-			int num2 = 0;
-			num = Math.Abs (Math.Max (num, x.power));
-			num = Math.Abs (Math.Max (num, x.dash));
-			num = Math.Abs (Math.Max (num, x.handling));
-			num = Math.Abs (Math.Max (num, x.nitro_level));
-			num = Math.Abs (Math.Max (num, Math.Abs (x.fuel_cost)));
-			num2 = Math.Abs (Math.Max (num2, y.power));
-			num2 = Math.Abs (Math.Max (num2, y.dash));
-			num2 = Math.Abs (Math.Max (num2, y.handling));
-			num2 = Math.Abs (Math.Max (num2, y.nitro_level));
-			num2 = Math.Abs (Math.Max (num2, Math.Abs (y.fuel_cost)));
-			return num2 - num;
+			int xLargest = 0;
+			int yLargest = 0;
+			xLargest = Math.Abs (Math.Max (xLargest, x.power));
+			xLargest = Math.Abs (Math.Max (xLargest, x.dash));
+			xLargest = Math.Abs (Math.Max (xLargest, x.handling));
+			xLargest = Math.Abs (Math.Max (xLargest, x.nitro_level));
+			xLargest = Math.Abs (Math.Max (xLargest, Math.Abs (x.fuel_cost)));
+			yLargest = Math.Abs (Math.Max (yLargest, y.power));
+			yLargest = Math.Abs (Math.Max (yLargest, y.dash));
+			yLargest = Math.Abs (Math.Max (yLargest, y.handling));
+			yLargest = Math.Abs (Math.Max (yLargest, y.nitro_level));
+			yLargest = Math.Abs (Math.Max (yLargest, Math.Abs (y.fuel_cost)));
+			return yLargest - xLargest;
 		}
 	}
 }
