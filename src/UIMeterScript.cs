@@ -128,11 +128,11 @@ public class UIMeterScript : MonoBehaviour
 	{
 		if (this.meterSetObj != null) {
 			this.needleObj = this.meterSetObj.transform.FindChild("Needle").gameObject;
-		}
 		
-		foreach(Transform tr in this.meterSetObj.transform)
-		{
-			this.objList.Add(tr.gameObject);
+			foreach(Transform tr in this.meterSetObj.transform)
+			{
+				this.objList.Add(tr.gameObject);
+			}
 		}
 		
 	}
